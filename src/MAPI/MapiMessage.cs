@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Runtime.InteropServices;
+using InTheHand.IO;
+using InTheHand.Runtime.InteropServices;
+using InTheHand.Runtime;
+
+namespace InTheHand.Mapi
+{
+	internal class MapiMessage : MapiProp
+	{
+		internal MapiMessage(IntPtr ptr)
+			: base(ptr)
+		{ }
+
+		#region Attachments
+		internal void GetAttachmentTable(uint flags, ref IntPtr table)
+		{
+			GCHandle hTable = GCHandle.Alloc(table, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(56, 0, hTable);
+				ComMarshal.ThrowExceptionForHR(hr);
+				table = (IntPtr)hTable.Target;
+			}
+			finally
+			{
+				hTable.Free();
+			}
+		}
+
+		internal void OpenAttach(int ulAttachmentNum, IntPtr lpInterface, int ulFlags, ref IntPtr lppAttach)
+		{
+			GCHandle hlppAttach = GCHandle.Alloc(lppAttach, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(60, ulAttachmentNum,
+					IntPtr.Zero, 0, hlppAttach);
+				ComMarshal.ThrowExceptionForHR(hr);
+				lppAttach = (IntPtr)hlppAttach.Target;
+			}
+			finally
+			{
+				hlppAttach.Free();
+			}
+		}
+
+		internal void CreateAttach(IntPtr lpInterface, int ulFlags, ref int lpulAttachmentNum, ref IntPtr lppAttach)
+		{
+			GCHandle hlpulAttachmentNum = GCHandle.Alloc(0, GCHandleType.Pinned);
+			GCHandle hlppAttach = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(64, 0, 0, hlpulAttachmentNum, hlppAttach);
+				ComMarshal.ThrowExceptionForHR(hr);
+				lpulAttachmentNum = (int)hlpulAttachmentNum.Target;
+				lppAttach = (IntPtr)hlppAttach.Target;
+			}
+			finally
+			{
+				hlpulAttachmentNum.Free();
+				hlppAttach.Free();
+			}
+		}
+
+		internal void DeleteAttach(int ulAttachmentNum, int ulUIParam, int lpProgress, int ulFlags)
+		{
+			int hr = this.Invoke(68, ulAttachmentNum, 0, 0, 0);
+			ComMarshal.ThrowExceptionForHR(hr);
+		}
+
+		#endregion
+
+		internal void GetRecipientTable(int ulFlags, ref IntPtr lppTable)
+		{
+			GCHandle hlppTable = InTheHand.Runtime.InteropServices.GCHandleHelper.Alloc(IntPtr.Zero);
+			try
+			{
+				int hr = this.Invoke(72, ulFlags, hlppTable);
+				if (hr != -2147219961)
+				{
+					ComMarshal.ThrowExceptionForHR(hr);
+					lppTable = (IntPtr)hlppTable.Target;
+				}
+			}
+			finally
+			{
+				hlppTable.Free();
+			}
+		}
+
+		internal void ModifyRecipients(int ulFlags, byte[] lpMods)
+		{
+			GCHandle hModList = GCHandleHelper.Alloc(lpMods);
+			try
+			{
+				int hr = this.Invoke(76, ulFlags, hModList);
+				ComMarshal.ThrowExceptionForHR(hr);
+			}
+			finally
+			{
+				hModList.Free();
+			}
+		}
+
+		/// <summary>
+		/// Retrieves the body of the message.
+		/// </summary>
+		/// <returns>String containing the body of the message.</returns>
+		/// <exception cref="COMException">
+		/// Thrown if a MAPI error occurs.
+		/// </exception>
+		internal string GetMessageBody()
+		{
+			Stream ss = this.OpenProperty((uint)MessageProperty.Body);
+			StreamReader sr = new StreamReader(ss, System.Text.Encoding.Unicode);
+			string result = sr.ReadToEnd();
+			sr.Close();
+			return result;
+		}
+
+		/// <summary>
+		/// Writes the body of the message.
+		/// </summary>
+		/// <param name="value">The text to write to the body.</param>
+		internal void SetMessageBody(string value)
+		{
+			Stream ss = this.OpenProperty((uint)MessageProperty.Body);
+			byte[] data = System.Text.Encoding.Unicode.GetBytes(value);
+			ss.Write(data, 0, data.Length);
+			ss.Close();
+		}
+
+		/// <summary>
+		/// Submits the message to its transport provider for delivery.
+		/// </summary>
+		/// <param name="flags">One of: SendFlags.SaveSentText, SendFlags.ClearReadflag, SendFlags.DeferredDeliveryBit, SendFlags.ClearRecipientsList, SendFlags.SendReceiptRequest.</param>
+		/// <exception cref="COMException">
+		/// Thrown if a MAPI error occurs.
+		/// </exception>
+		public void SubmitMessage(uint flags)
+		{
+			int hr = this.Invoke(80, flags);
+			ComMarshal.ThrowExceptionForHR(hr);
+		}
+	}
+}
