@@ -1,9 +1,9 @@
 using System;
 using InTheHand.Runtime.InteropServices;
 
-namespace InTheHand.Mapi
+namespace InTheHand.MAPI
 {
-	internal class Attach : MapiProp
+	internal class Attach : IMAPIProp
 	{
 		internal Attach(IntPtr ptr) : base(ptr) { }
 	}

@@ -90,4 +90,39 @@ namespace InTheHand.MAPI
         /// </summary>
         HAS_PR_CE_CRYPT_MIME_TEXT = 0x40000000
     }
+
+	/// <summary>
+	/// The type of a MAPI property, the low word of its tag.
+	/// </summary>
+	internal enum MessagePropertyType : short
+	{
+		Int16 = 0x0002,
+		Int32 = 0x0003,
+		Single = 0x0004,
+		Double = 0x0005,
+		Currency = 0x0006,
+		AppTime = 0x0007,
+		Error = 0x000A,
+		Boolean = 0x000B,
+		String = 0x001F,
+		SysTime = 0x0040,
+		Clsid = 0x0048,
+		Binary = 0x0102
+	}
+
+	/// <summary>
+	/// MAPI error codes.
+	/// </summary>
+	internal static class MAPI_E
+	{
+		internal const int NOT_FOUND = unchecked((int)0x8004010F);
+	}
+
+	/// <summary>
+	/// How an attachment holds its data.
+	/// </summary>
+	internal enum AttachMethod
+	{
+		ATTACH_BY_VALUE = 1
+	}
 }

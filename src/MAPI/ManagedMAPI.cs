@@ -4,7 +4,7 @@ using System.Collections;
 using InTheHand.Runtime.InteropServices;
 using InTheHand.WindowsMobile.PocketOutlook;
 
-namespace InTheHand.Mapi
+namespace InTheHand.MAPI
 {
 	/// <summary>
 	/// Represents a MAPI session
@@ -30,8 +30,8 @@ namespace InTheHand.Mapi
 			IntPtr lpTable = IntPtr.Zero;
 			this.GetMessageStoresTable(0, ref lpTable);
 
-			MapiTable mtbl = new MapiTable(lpTable);
-			mtbl.SetColumns(new uint[] { 0x0FFF0102 /* PR_ENTRYID */, 0x3001001F /* PR_DISPLAY_NAME */ });
+			IMAPITable mtbl = new IMAPITable(lpTable);
+			mtbl.SetColumns(new uint[] { 2, 0x0FFF0102 /* PR_ENTRYID */, 0x3001001F /* PR_DISPLAY_NAME */ }, 0);
 			
 			IntPtr pStore;
 			IntPtr pSmsStore;
@@ -42,7 +42,7 @@ namespace InTheHand.Mapi
 					pStore = IntPtr.Zero;
 					OpenMsgStore(0, 16, (byte[])row[0].Value, IntPtr.Zero, 0, ref pStore);
 					
-					eac.Add(new EmailAccount(pStore));
+					eac.Add(new EmailAccount(new MsgStore(pStore)));
 					
 				}
 				else if (row[1].Value.ToString().CompareTo("SMS") == 0)
@@ -50,7 +50,7 @@ namespace InTheHand.Mapi
 					pSmsStore = IntPtr.Zero;
 					OpenMsgStore(0, 16, (byte[])row[0].Value, IntPtr.Zero, 0, ref pSmsStore);
 					
-					sa = new SmsAccount(pSmsStore);
+					sa = new SmsAccount(new MsgStore(pSmsStore));
 					
 				}
 			}
@@ -129,10 +129,10 @@ namespace InTheHand.Mapi
 		internal void OpenEntry(
 			int cbEntryID,
 			byte[] lpEntryID,
-			IntPtr lpInterface, 
+			int lpInterface, 
 			int ulFlags,			
-			ref int lpulObjType,
-			ref IntPtr lppUnk)
+			out int lpulObjType,
+			out IntPtr lppUnk)
 		{
 			GCHandle entryIDHandle = GCHandle.Alloc(lpEntryID, GCHandleType.Pinned);
 			GCHandle ulObjTypeHandle = GCHandle.Alloc(0, GCHandleType.Pinned);
@@ -155,7 +155,7 @@ namespace InTheHand.Mapi
 			}
 		}
 		
-		internal bool CompareEntryIDs(byte[] entryID1, byte[] entryID2)
+		internal void CompareEntryIDs(int cbEntryID1, byte[] entryID1, int cbEntryID2, byte[] entryID2, int ulFlags, out int lpulResult)
 		{
 			GCHandle entryID1Handle = GCHandle.Alloc(entryID1, GCHandleType.Pinned);
 			GCHandle entryID2Handle = GCHandle.Alloc(entryID2, GCHandleType.Pinned);
@@ -164,14 +164,10 @@ namespace InTheHand.Mapi
 			try
 			{
 				int vTableID = 40; //COM interface index for COM IMAPISession::CompareEntryIDs Method
-				int hr = base.Invoke(vTableID, new object[] { entryID1.Length, entryID1Handle, entryID2.Length, entryID2Handle, 0, pulResult});
+				int hr = base.Invoke(vTableID, new object[] { cbEntryID1, entryID1Handle, cbEntryID2, entryID2Handle, ulFlags, pulResult});
 				ComMarshal.ThrowExceptionForHR(hr);
 				
-				int iresult = (int)pulResult.Target;	
-
-				bool bresult = Convert.ToBoolean(iresult);
-				
-				return bresult;
+				lpulResult = (int)pulResult.Target;
 			}
 			finally
 			{
@@ -197,20 +193,19 @@ namespace InTheHand.Mapi
 	/// <summary>
 	/// Represents a table of properties
 	/// </summary>
-	internal class MapiTable : ComObject, IEnumerable
+	internal class IMAPITable : ComObject, IEnumerable
 	{
-		internal MapiTable(IntPtr pTable) : base(pTable)
+		internal IMAPITable(IntPtr pTable) : base(pTable)
 		{
 		}
 
-		public void SetColumns(uint[] properties)
+		public void SetColumns(uint[] lpPropTagArray, int ulFlags)
 		{
-			byte[] proparray = Property.PropTagArray(properties);
-			GCHandle handle = GCHandle.Alloc(proparray, GCHandleType.Pinned);
+			GCHandle handle = GCHandle.Alloc(lpPropTagArray, GCHandleType.Pinned);
 			try
 			{
 				int vTableID = 28; //COM interface index for (IMAPITable:: SetColumns) Method
-				base.Invoke(vTableID, new object[] { handle, 0});
+				base.Invoke(vTableID, new object[] { handle, ulFlags});
 
 			}
 			finally
@@ -222,43 +217,30 @@ namespace InTheHand.Mapi
 		/// <summary>
 		/// Returns the number of rows in the table
 		/// </summary>
-		public int Count
+		public void GetRowCount(int ulFlags, out uint lpulCount)
 		{
-			get
-			{
 				GCHandle handle = GCHandle.Alloc(0, GCHandleType.Pinned);
 				try
 				{
 					int vTableID = 36; //COM interface index for (IMAPITable:: GetRowCount) Method
-					base.Invoke(vTableID, new object[] { 0, handle});
+					base.Invoke(vTableID, new object[] { ulFlags, handle});
 					int val1 = (int)handle.Target;	
 
-					return val1;
+					lpulCount = (uint)val1;
 				}
 				finally
 				{
 					handle.Free();
 				}
-			}
 		}				
 		
 		/// <summary>
 		/// Moves the curson ahead or back the specified number of rows
 		/// </summary>
-		/// <param name="rows"></param>
-		/// <returns></returns>
-		public bool SeekRow(int rows)
+		public void SeekRow(int bkOrigin, int lRowCount, int lplRowsSought)
 		{
-			try
-			{
 				int vTableID = 40; //COM interface index for (IMAPITable:: SeekRow) Method
-				base.Invoke(vTableID, new object[] { 0, rows, 0});
-				return true;
-			}
-			catch
-			{
-				return false;
-			}
+				base.Invoke(vTableID, new object[] { bkOrigin, lRowCount, lplRowsSought});
 		}
 
 		
@@ -301,7 +283,7 @@ namespace InTheHand.Mapi
 		{
 			get
 			{
-				SeekRow(index);
+				SeekRow(0, index, 0);
 				return GetCurrentRow();
 			}
 			set
@@ -372,11 +354,11 @@ namespace InTheHand.Mapi
 
 		private class MapiTableEnumerator : IEnumerator 
 		{
-			private MapiTable mTable;
+			private IMAPITable mTable;
 			private int mPos;
 			private Row current;
 
-			public MapiTableEnumerator(MapiTable parent) 
+			public MapiTableEnumerator(IMAPITable parent) 
 			{
 				mTable = parent;
 				mPos = -1;
@@ -403,7 +385,7 @@ namespace InTheHand.Mapi
 		}
 	}
 
-	internal class MsgStore : MapiProp
+	internal class MsgStore : IMAPIProp
 	{
 		internal MsgStore(IntPtr ptr) : base(ptr)
 		{
@@ -440,6 +422,7 @@ namespace InTheHand.Mapi
 	internal class NativeMethods
 	{
 		public const uint MAPI_UNICODE = 0x80000000;
+		internal const int MODRECIP_ADD = 0x00000002;
 
 		[DllImport("cemapi.dll", SetLastError=true)]
 		private static extern int MAPIAllocateBuffer(int cbSize, ref IntPtr lppBuffer);
@@ -448,7 +431,7 @@ namespace InTheHand.Mapi
 		private static extern int MAPIAllocateMore(int cbSize, IntPtr lpObject, ref IntPtr lppBuffer);
 
 		[DllImport("cemapi.dll", SetLastError=true)]
-		private static extern int MAPIFreeBuffer(IntPtr lpBuffer);
+		internal static extern int MAPIFreeBuffer(IntPtr lpBuffer);
 
 		[DllImport("cemapi.dll", SetLastError=true)]
 		public static extern void FreeProws(IntPtr lpRowSet);

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using InTheHand.IO;
 using InTheHand.Runtime;
 using InTheHand.Runtime.InteropServices;
 using InTheHand.WindowsMobile.PocketOutlook;
 
-namespace InTheHand.Mapi
+namespace InTheHand.MAPI
 {
-	internal class MapiContainer : MapiProp
+	internal class MapiContainer : IMAPIProp
 	{
 		internal MapiContainer(IntPtr ptr) : base(ptr) { }
 
@@ -19,7 +18,7 @@ namespace InTheHand.Mapi
 		/// <exception cref="COMException">
 		/// Thrown if a MAPI error occurs.
 		/// </exception>
-		internal void GetContentsTable(UInt32 ulFlags, ref IntPtr lppTable)
+		internal void GetContentsTable(int ulFlags, out IntPtr lppTable)
 		{
 			GCHandle hTable = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
@@ -34,14 +33,14 @@ namespace InTheHand.Mapi
 			}
 		}
 
-		internal void GetHierarchyTable(uint ulFlags, ref IntPtr lppTable)
+		internal void GetHierarchyTable(int ulFlags, out IMAPITable lppTable)
 		{
 			GCHandle hTable = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
 			{
 				int hr = this.Invoke(60, 0, hTable);
 				ComMarshal.ThrowExceptionForHR(hr);
-				lppTable = (IntPtr)hTable.Target;
+				lppTable = new IMAPITable((IntPtr)hTable.Target);
 			}
 			finally
 			{
@@ -72,13 +71,13 @@ namespace InTheHand.Mapi
 		}
 	}
 
-	internal class MapiFolder : MapiContainer
+	internal class IMAPIFolder : MapiContainer
 	{
-		internal MapiFolder(IntPtr ptr) : base(ptr) 
+		internal IMAPIFolder(IntPtr ptr) : base(ptr) 
 		{
-			IntPtr hContents = IntPtr.Zero;
-			this.GetContentsTable(0, ref hContents);
-			this.contents = new MapiTable(hContents);
+			IntPtr hContents;
+			this.GetContentsTable(0, out hContents);
+			this.contents = new IMAPITable(hContents);
 		}
 
 		internal IntPtr Handle { get { return this.pointer; } }
@@ -94,19 +93,26 @@ namespace InTheHand.Mapi
 		}
 
 		#region Properties
-		internal MapiTable contents;
+		internal IMAPITable contents;
 
 		public Int32 Count
 		{
-			get { return this.contents.Count; }
+			get
+			{
+				uint count;
+				this.contents.GetRowCount(0, out count);
+				return (int)count;
+			}
 		}
 
 		public byte[] this[Int32 index]
 		{
 			get
 			{
-				if (this.contents.SeekRow(index))
-					return (byte[])this.Current[0].Value;
+				this.contents.SeekRow(0, index, 0);
+				Row row = this.Current;
+				if (row != null)
+					return (byte[])row[0].Value;
 				throw new IndexOutOfRangeException("Index not in MailFolder");
 			}
 		}
@@ -122,9 +128,9 @@ namespace InTheHand.Mapi
 
 		#region Methods
 
-		internal void CreateMessage(IntPtr iid, int flags, ref IntPtr pMessagePointer)
+		internal void CreateMessage(int iid, int flags, out IntPtr pMessagePointer)
 		{
-			GCHandle hMessagePointer = GCHandle.Alloc(pMessagePointer, GCHandleType.Pinned);
+			GCHandle hMessagePointer = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
 			{
 				int hr = this.Invoke(76, IntPtr.Zero, flags, hMessagePointer);
@@ -151,7 +157,7 @@ namespace InTheHand.Mapi
 		/// inbox.MoveMessage(id, deleteditems);
 		/// </p></code>
 		/// </example>
-		internal void MoveMessage(ItemId entryId, MapiFolder destFolder)
+		internal void MoveMessage(ItemId entryId, IMAPIFolder destFolder)
 		{
 			GCHandle hBinary = GCHandleHelper.Alloc(entryId.mapiId);
 			byte[] bah = new byte[8];
@@ -163,7 +169,7 @@ namespace InTheHand.Mapi
 			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hMapiBinaryArray).ToInt32()).CopyTo(whole, 4);
 			try
 			{
-				this.CopyMessages(whole, IntPtr.Zero, destFolder.pointer, 0, IntPtr.Zero, 1);
+				this.CopyMessages(whole, 0, destFolder, 0, 0, 1);
 			}
 			finally
 			{
@@ -172,13 +178,13 @@ namespace InTheHand.Mapi
 			}
 		}
 
-		internal void CopyMessages(byte[] lpMsgList, IntPtr lpInterface, IntPtr lpDestFolder, 
-			int ulUIParam, IntPtr lpProgress, int ulFlags)
+		internal void CopyMessages(byte[] lpMsgList, int lpInterface, IMAPIFolder lpDestFolder, 
+			int ulUIParam, int lpProgress, int ulFlags)
 		{
 			ByRefWrapper msgID = new ByRefWrapper(lpMsgList);
 			try
 			{
-				int hr = this.Invoke(80, msgID, 0, lpDestFolder, 0, 0, ulFlags);
+				int hr = this.Invoke(80, msgID, 0, lpDestFolder.Handle, 0, 0, ulFlags);
 				ComMarshal.ThrowExceptionForHR(hr);
 			}
 			finally
@@ -210,7 +216,7 @@ namespace InTheHand.Mapi
 			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hMapiBinaryArray).ToInt32()).CopyTo(whole, 4);
 			try
 			{
-				DeleteMessages(whole, 0, IntPtr.Zero, 0);
+				DeleteMessages(whole, 0, 0, 0);
 			}
 			finally
 			{
@@ -226,7 +232,7 @@ namespace InTheHand.Mapi
 		/// <param name="ulUIParam"></param>
 		/// <param name="lpProgress"></param>
 		/// <param name="ulFlags"></param>
-		internal void DeleteMessages(byte[] lpMsgList, int ulUIParam, IntPtr lpProgress, int ulFlags)
+		internal void DeleteMessages(byte[] lpMsgList, int ulUIParam, int lpProgress, int ulFlags)
 		{
 			ByRefWrapper msgID = new ByRefWrapper(lpMsgList);
 			try
@@ -237,6 +243,36 @@ namespace InTheHand.Mapi
 			finally
 			{
 				msgID.Dispose();
+			}
+		}
+
+		internal void CreateFolder(int ulFolderType, string lpszFolderName, int lpszFolderComment,
+			int lpInterface, uint ulFlags, out IMAPIFolder lppFolder)
+		{
+			GCHandle hFolder = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(88, ulFolderType, lpszFolderName, lpszFolderComment, lpInterface, ulFlags, hFolder);
+				ComMarshal.ThrowExceptionForHR(hr);
+				lppFolder = new IMAPIFolder((IntPtr)hFolder.Target);
+			}
+			finally
+			{
+				hFolder.Free();
+			}
+		}
+
+		internal void DeleteFolder(int cbEntryID, byte[] lpEntryID, int ulUIParam, int lpProgress, int ulFlags)
+		{
+			GCHandle hEntryId = GCHandle.Alloc(lpEntryID, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(96, cbEntryID, hEntryId, ulUIParam, lpProgress, ulFlags);
+				ComMarshal.ThrowExceptionForHR(hr);
+			}
+			finally
+			{
+				hEntryId.Free();
 			}
 		}
 		#endregion

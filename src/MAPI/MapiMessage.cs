@@ -2,22 +2,23 @@ using System;
 using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
-using InTheHand.IO;
 using InTheHand.Runtime.InteropServices;
 using InTheHand.Runtime;
+using InTheHand.Runtime.InteropServices.ComTypes;
+using InTheHand.WindowsMobile.PocketOutlook;
 
-namespace InTheHand.Mapi
+namespace InTheHand.MAPI
 {
-	internal class MapiMessage : MapiProp
+	internal class IMessage : IMAPIProp
 	{
-		internal MapiMessage(IntPtr ptr)
+		internal IMessage(IntPtr ptr)
 			: base(ptr)
 		{ }
 
 		#region Attachments
-		internal void GetAttachmentTable(uint flags, ref IntPtr table)
+		internal void GetAttachmentTable(int flags, out IntPtr table)
 		{
-			GCHandle hTable = GCHandle.Alloc(table, GCHandleType.Pinned);
+			GCHandle hTable = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
 			{
 				int hr = this.Invoke(56, 0, hTable);
@@ -30,9 +31,9 @@ namespace InTheHand.Mapi
 			}
 		}
 
-		internal void OpenAttach(int ulAttachmentNum, IntPtr lpInterface, int ulFlags, ref IntPtr lppAttach)
+		internal void OpenAttach(int ulAttachmentNum, IntPtr lpInterface, int ulFlags, out IntPtr lppAttach)
 		{
-			GCHandle hlppAttach = GCHandle.Alloc(lppAttach, GCHandleType.Pinned);
+			GCHandle hlppAttach = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
 			{
 				int hr = this.Invoke(60, ulAttachmentNum,
@@ -46,7 +47,7 @@ namespace InTheHand.Mapi
 			}
 		}
 
-		internal void CreateAttach(IntPtr lpInterface, int ulFlags, ref int lpulAttachmentNum, ref IntPtr lppAttach)
+		internal void CreateAttach(int lpInterface, int ulFlags, out int lpulAttachmentNum, out IntPtr lppAttach)
 		{
 			GCHandle hlpulAttachmentNum = GCHandle.Alloc(0, GCHandleType.Pinned);
 			GCHandle hlppAttach = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
@@ -72,17 +73,14 @@ namespace InTheHand.Mapi
 
 		#endregion
 
-		internal void GetRecipientTable(int ulFlags, ref IntPtr lppTable)
+		internal int GetRecipientTable(int ulFlags, out IntPtr lppTable)
 		{
 			GCHandle hlppTable = InTheHand.Runtime.InteropServices.GCHandleHelper.Alloc(IntPtr.Zero);
 			try
 			{
 				int hr = this.Invoke(72, ulFlags, hlppTable);
-				if (hr != -2147219961)
-				{
-					ComMarshal.ThrowExceptionForHR(hr);
-					lppTable = (IntPtr)hlppTable.Target;
-				}
+				lppTable = (IntPtr)hlppTable.Target;
+				return hr;
 			}
 			finally
 			{
@@ -90,18 +88,10 @@ namespace InTheHand.Mapi
 			}
 		}
 
-		internal void ModifyRecipients(int ulFlags, byte[] lpMods)
+		internal void ModifyRecipients(int ulFlags, IntPtr lpMods)
 		{
-			GCHandle hModList = GCHandleHelper.Alloc(lpMods);
-			try
-			{
-				int hr = this.Invoke(76, ulFlags, hModList);
-				ComMarshal.ThrowExceptionForHR(hr);
-			}
-			finally
-			{
-				hModList.Free();
-			}
+			int hr = this.Invoke(76, ulFlags, lpMods);
+			ComMarshal.ThrowExceptionForHR(hr);
 		}
 
 		/// <summary>
@@ -113,7 +103,9 @@ namespace InTheHand.Mapi
 		/// </exception>
 		internal string GetMessageBody()
 		{
-			Stream ss = this.OpenProperty((uint)MessageProperty.Body);
+			IntPtr pStream;
+			this.OpenProperty((uint)MessageProperty.Body, 0, 0, 1, out pStream);
+			Stream ss = new ComStream((IStream)Marshal2.GetTypedObjectForIUnknown(pStream, typeof(IStream)));
 			StreamReader sr = new StreamReader(ss, System.Text.Encoding.Unicode);
 			string result = sr.ReadToEnd();
 			sr.Close();
@@ -126,7 +118,9 @@ namespace InTheHand.Mapi
 		/// <param name="value">The text to write to the body.</param>
 		internal void SetMessageBody(string value)
 		{
-			Stream ss = this.OpenProperty((uint)MessageProperty.Body);
+			IntPtr pStream;
+			this.OpenProperty((uint)MessageProperty.Body, 0, 0, 3, out pStream);
+			Stream ss = new ComStream((IStream)Marshal2.GetTypedObjectForIUnknown(pStream, typeof(IStream)));
 			byte[] data = System.Text.Encoding.Unicode.GetBytes(value);
 			ss.Write(data, 0, data.Length);
 			ss.Close();
@@ -139,7 +133,7 @@ namespace InTheHand.Mapi
 		/// <exception cref="COMException">
 		/// Thrown if a MAPI error occurs.
 		/// </exception>
-		public void SubmitMessage(uint flags)
+		public void SubmitMessage(int flags)
 		{
 			int hr = this.Invoke(80, flags);
 			ComMarshal.ThrowExceptionForHR(hr);

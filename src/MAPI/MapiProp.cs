@@ -1,15 +1,16 @@
 using System;
 using System.Runtime.InteropServices;
 using InTheHand.Runtime.InteropServices;
-using InTheHand.IO;
 using InTheHand.Runtime;
+using InTheHand.Runtime.InteropServices.ComTypes;
+using InTheHand.WindowsMobile.PocketOutlook;
 
-namespace InTheHand.Mapi
+namespace InTheHand.MAPI
 {
-	#region MapiProp
-	internal class MapiProp : ComObject
+	#region IMAPIProp
+	internal class IMAPIProp : ComObject
 	{
-		internal MapiProp(IntPtr ptr) : base(ptr) { }
+		internal IMAPIProp(IntPtr ptr) : base(ptr) { }
 
 		protected override void Dispose(bool disposing)
 		{
@@ -102,16 +103,42 @@ namespace InTheHand.Mapi
 			}
 		}
 
+		/// <summary>
+		/// Gets properties as the native array; the caller frees it with MAPIFreeBuffer.
+		/// </summary>
+		/// <param name="lpPropTagArray">The count of tags followed by the tags.</param>
 		[CLSCompliant(false)]
-		internal ComStream OpenProperty(UInt32 proptag)
+		internal void GetProps(uint[] lpPropTagArray, int ulFlags, out uint lpcValues, out IntPtr lppPropArray)
+		{
+			GCHandle hProperties = GCHandle.Alloc(lpPropTagArray, GCHandleType.Pinned);
+			GCHandle hCount = GCHandle.Alloc(0, GCHandleType.Pinned);
+			GCHandle hlppPropArray = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
+			try
+			{
+				int hr = this.Invoke(20, hProperties, ulFlags, hCount, hlppPropArray);
+				ComMarshal.ThrowExceptionForHR(hr);
+				lpcValues = (uint)(int)hCount.Target;
+				lppPropArray = (IntPtr)hlppPropArray.Target;
+			}
+			finally
+			{
+				hProperties.Free();
+				hCount.Free();
+				hlppPropArray.Free();
+			}
+		}
+
+		[CLSCompliant(false)]
+		internal void OpenProperty(UInt32 proptag, int lpiid, int ulInterfaceOptions, int ulFlags, out IntPtr lppUnk)
 		{
 			GCHandle hppUnk = GCHandle.Alloc(IntPtr.Zero, GCHandleType.Pinned);
 			try
 			{
-				int hr = this.Invoke(28, proptag, 0, 0, 1, hppUnk);
-				ComMarshal.ThrowExceptionForHR(hr);
+				int hr = this.Invoke(28, proptag, lpiid, ulInterfaceOptions, ulFlags, hppUnk);
+				if (hr != MAPI_E.NOT_FOUND)
+					ComMarshal.ThrowExceptionForHR(hr);
 
-				return new ComStream((IntPtr)hppUnk.Target);
+				lppUnk = (IntPtr)hppUnk.Target;
 			}
 			finally
 			{
@@ -196,7 +223,7 @@ namespace InTheHand.Mapi
 		{
 			get {
 				return (byte[])this.GetProperties(new uint[] {
-					(uint)MessageProperty.EntryId })[0].Value;
+					(uint)MessageProperty.EntryID })[0].Value;
 			}
 		}
 

@@ -1,13 +1,13 @@
 /*
- * Wraps three methods of a native PIM item object, calling each through ComObject.Invoke with a
+ * Wraps methods of a native PIM item object, calling each through ComObject.Invoke with a
  * fixed index.
  */
 using System;
-using System.Drawing.Text;
 using System.Runtime.InteropServices;
 
 using InTheHand.Runtime.InteropServices;
 using InTheHand.WindowsCE;
+using VarEnum = InTheHand.Runtime.InteropServices.VarEnum;
 
 namespace InTheHand.PimStore
 {
@@ -41,10 +41,30 @@ namespace InTheHand.PimStore
 			Invoke(16, ulFlags, cProps, rgVals);
 		}
 
+		public void Save()
+		{
+			ComMarshal.ThrowExceptionForHR(Invoke(20));
+		}
+
+		public void Delete()
+		{
+			ComMarshal.ThrowExceptionForHR(Invoke(24));
+		}
+
 		public void Display(IntPtr hwndParent)
 		{
 			// The window handle is passed as a 32-bit integer.
 			Invoke(28, hwndParent.ToInt32());
+		}
+
+		public void get_Oid(out int poid)
+		{
+			poid = (int)PropertyGet(40, VarEnum.VT_I4);
+		}
+
+		public void get_DefaultItemType(out int polItem)
+		{
+			polItem = (int)PropertyGet(48, VarEnum.VT_I4);
 		}
 	}
 }

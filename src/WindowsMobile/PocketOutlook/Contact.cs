@@ -78,6 +78,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         internal IContact contact;
 
+        internal override object ComItem
+        {
+            get { return contact; }
+        }
+
         #region Properties
 
         #region FirstName

@@ -5,7 +5,6 @@ using Microsoft.WindowsCE;
 using Microsoft.WindowsCE.Forms;
 using InTheHand.Runtime.InteropServices;
 using InTheHand.Runtime.InteropServices.ComTypes;
-using InTheHand.WindowsMobile.PocketOutlook.MessageProperties;
 
 using InTheHand.MAPI;
 
@@ -139,7 +138,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             int propId = 0;
             foreach (Recipient rec in this.toRecipients)
             {
-                IntPtr recipsp = rec.ToHGlobal(pl, Message.RecipientCollectionType.To, out propId, "SMTP");
+                IntPtr recipsp = rec.ToHGlobal(pl, RecipientCollectionType.To, out propId, "SMTP");
 
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 4, propId);
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 8, recipsp.ToInt32());
@@ -149,7 +148,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
             foreach (Recipient rec in this.ccRecipients)
             {
-                IntPtr recipsp = rec.ToHGlobal(pl, Message.RecipientCollectionType.Cc, out propId, "SMTP");
+                IntPtr recipsp = rec.ToHGlobal(pl, RecipientCollectionType.Cc, out propId, "SMTP");
 
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 4, propId);
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 8, recipsp.ToInt32());
@@ -158,7 +157,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             }
             foreach (Recipient rec in this.bccRecipients)
             {
-                IntPtr recipsp = rec.ToHGlobal(pl, Message.RecipientCollectionType.Bcc, out propId, "SMTP");
+                IntPtr recipsp = rec.ToHGlobal(pl, RecipientCollectionType.Bcc, out propId, "SMTP");
 
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 4, propId);
                 Marshal.WriteInt32(pl, 4 + (12 * i) + 8, recipsp.ToInt32());

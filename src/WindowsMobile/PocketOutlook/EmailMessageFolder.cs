@@ -1,6 +1,5 @@
 using InTheHand.Runtime.InteropServices;
 
-using InTheHand.WindowsMobile.PocketOutlook.MessageProperties;
 
 using InTheHand.MAPI;
 
@@ -28,7 +27,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (subFolders == null)
                 {
-                    subFolders = new EmailMessageFolderCollection(this.account, this);
+                    subFolders = new EmailMessageFolderCollection((EmailAccount)this.account, this);
                 }
 
                 return this.subFolders;

@@ -168,7 +168,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         High = 2
     }
 
-    internal enum ItemType : int
+    public enum ItemType : int
     {
         Appointment = 0x01,
         Contact = 0x02,
@@ -302,6 +302,13 @@ namespace InTheHand.WindowsMobile.PocketOutlook
     /// <param name="sender">The Folder where the event occurred.</param>	
     /// <param name="e">A <see cref="PimItemEventArgs"/> that contains the event data.</param>	
     public delegate void PimItemEventHandler(object sender, PimItemEventArgs e);
+
+    /// <summary>
+    /// Represents the method that will handle the Select event of a <see cref="PimCommand"/>.
+    /// </summary>
+    /// <param name="sender">The PimCommand that received the command.</param>
+    /// <param name="e">A <see cref="PimEventArgs"/> that contains the event data.</param>
+    public delegate void PimEventHandler(object sender, PimEventArgs e);
 
     internal enum RecipientCollectionType
     {

@@ -24,7 +24,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 			this.msg = RegisterWindowMessage(filename.ToLower());
 		}
 
-		protected override void WndProc(ref Message m)
+		protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message m)
 		{
 			if (m.Msg == this.msg)
 			{

@@ -1,5 +1,4 @@
 using InTheHand.PimStore;
-using InTheHand.AddIn;
 
 namespace InTheHand.WindowsMobile.PocketOutlook
 {

@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Forms;
-using InTheHand.AddIn;
 using InTheHand.MAPI;
 using InTheHand.WindowsMobile.PocketOutlook;
 

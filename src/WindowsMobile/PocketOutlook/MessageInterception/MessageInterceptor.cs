@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using InTheHand.AddIn;
 
 namespace InTheHand.WindowsMobile.PocketOutlook.MessageInterception
 {

@@ -1,0 +1,7 @@
+using Xunit;
+
+// The tests share one stand-in device, so they run one at a time.
+[CollectionDefinition("Device", DisableParallelization = true)]
+public class DeviceCollection
+{
+}
