@@ -17,10 +17,10 @@ namespace DeviceStandIn
 	/// <summary>An object of the device that answers calls on its interface pointers by vtable byte offset.</summary>
 	public abstract class DeviceObject
 	{
-		/// <summary>The interface a new pointer to this object gives, or null if it has none of that name.</summary>
-		internal virtual string ViewFor(string iface)
+		/// <summary>The interface a pointer to this object for iface gives, or null if it has none of that name.</summary>
+		internal virtual string ViewFor(string iface, string current)
 		{
-			return iface;
+			return current;
 		}
 
 		internal virtual int Call(string view, int offset, object[] args)
@@ -121,7 +121,7 @@ namespace DeviceStandIn
 				Entry entry;
 				if (!objects.TryGetValue((long)pointer, out entry))
 					return IntPtr.Zero;
-				string view = entry.Target.ViewFor(iface);
+				string view = entry.Target.ViewFor(iface, entry.View);
 				if (view == null)
 					return IntPtr.Zero;
 				return view == entry.View ? pointer : Add(entry.Target, view);

@@ -213,7 +213,7 @@ namespace DeviceStandIn
 				get { return Record == null ? 0 : Record.Oid; }
 			}
 
-			internal override string ViewFor(string iface)
+			internal override string ViewFor(string iface, string current)
 			{
 				return iface == "IItem" || iface == ViewOf(Type) ? iface : null;
 			}
