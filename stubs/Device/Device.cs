@@ -71,6 +71,8 @@ namespace DeviceStandIn
 			{
 				objects.Clear();
 				Registry = new RegistryNode();
+				lock (launched)
+					launched.Clear();
 				ResetMapi();
 				ResetPim();
 			}

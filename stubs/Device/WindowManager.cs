@@ -70,17 +70,23 @@ namespace DeviceStandIn
 			}
 		}
 
-		/// <summary>The handles of the windows whose titles start with the prefix.</summary>
-		internal static List<IntPtr> Find(string titlePrefix)
+		/// <summary>The handles of the windows of this title, or whose titles start with it.</summary>
+		internal static List<IntPtr> Find(string title, bool prefix)
 		{
 			List<IntPtr> found = new List<IntPtr>();
 			lock (windows)
 			{
 				foreach (KeyValuePair<long, Window> w in windows)
-					if (w.Value.Title.StartsWith(titlePrefix, StringComparison.Ordinal))
+					if (prefix ? w.Value.Title.StartsWith(title, StringComparison.Ordinal) : w.Value.Title == title)
 						found.Add((IntPtr)w.Key);
 			}
 			return found;
+		}
+
+		/// <summary>Posts WM_QUIT to the calling thread.</summary>
+		internal static void PostQuit()
+		{
+			Enqueue(System.Threading.Thread.CurrentThread.ManagedThreadId, Message.Create(IntPtr.Zero, WM_QUIT, IntPtr.Zero, IntPtr.Zero));
 		}
 
 		private static List<IntPtr> Targets(IntPtr hwnd)

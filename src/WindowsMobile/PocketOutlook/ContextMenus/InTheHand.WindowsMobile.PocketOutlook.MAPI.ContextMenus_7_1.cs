@@ -122,7 +122,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 			{
 				privateClick -= value;
 				// Only when the last handler is gone is the window disposed and a transient key
-				// deleted. A persistent key survives.
+				// deleted, with its id, so that Dispose does not delete it again. A persistent key
+				// survives.
 				if (privateClick == null)
 				{
 					messageWindow.Dispose();
@@ -130,6 +131,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 					if (!persistent && this.ApplicationLaunchId != null)
 					{
 						Unregister(applicationLaunchId);
+						applicationLaunchId = null;
 					}
 				}
 			}
