@@ -84,6 +84,42 @@ namespace DeviceStandIn
 			}
 		}
 
+		/// <summary>
+		/// Receives an SMS: it is stored in the SMS Inbox, and its entry id goes as WM_COPYDATA to
+		/// every window titled MAPIMessageIntercept_...
+		/// </summary>
+		public static void ReceiveSms(string sender, string body)
+		{
+			byte[] id;
+			lock (Sync)
+			{
+				MapiMessage message = new MapiMessage(Store("SMS").Folder("Inbox"));
+				message.Props[0x0E070003] = 0;
+				message.Props[0x001A001F] = "IPM.SMStext";
+				message.Props[0x0C1A001F] = sender;
+				message.Props[0x0C1F001F] = sender;
+				message.Props[PR_BODY] = body;
+				message.Props[0x0E060040] = DateTime.UtcNow;
+				id = message.EntryId;
+			}
+			SendCopyData(WindowManager.Find("MAPIMessageIntercept_", true), 0, id);
+		}
+
+		private static void SendCopyData(List<IntPtr> windows, int dwData, byte[] data)
+		{
+			InTheHand.WindowsCE.Forms.NativeMethods.COPYDATASTRUCT copyData = new InTheHand.WindowsCE.Forms.NativeMethods.COPYDATASTRUCT();
+			copyData.dwData = (IntPtr)dwData;
+			copyData.cbData = data.Length;
+			copyData.lpData = Marshal.AllocHGlobal(Math.Max(data.Length, 1));
+			Marshal.Copy(data, 0, copyData.lpData, data.Length);
+			IntPtr lParam = Marshal.AllocHGlobal(Marshal.SizeOf(copyData));
+			Marshal.StructureToPtr(copyData, lParam, false);
+			foreach (IntPtr window in windows)
+				WindowManager.Send(window, 0x4A, IntPtr.Zero, lParam);
+			Marshal.FreeHGlobal(lParam);
+			Marshal.FreeHGlobal(copyData.lpData);
+		}
+
 		private static MapiStore AddStore(string name, string transport, string incomingServer, string outgoingServer)
 		{
 			MapiStore store = new MapiStore();

@@ -4,8 +4,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
-using InTheHand.WindowsCE.Forms;
 
 namespace DeviceStandIn
 {
@@ -52,18 +50,10 @@ namespace DeviceStandIn
 							launched.Add(command + (entry.Value.Values.TryGetValue("Params", out arguments) ? " " + arguments : ""));
 					continue;
 				}
-				NativeMethods.COPYDATASTRUCT copyData = new NativeMethods.COPYDATASTRUCT();
-				copyData.dwData = (IntPtr)itemType;
-				copyData.cbData = 8 * oids.Length;
-				copyData.lpData = Marshal.AllocHGlobal(Math.Max(copyData.cbData, 1));
+				byte[] data = new byte[8 * oids.Length];
 				for (int i = 0; i < oids.Length; i++)
-					Marshal.WriteInt64(copyData.lpData, 8 * i, (long)oids[i] << 32);
-				IntPtr lParam = Marshal.AllocHGlobal(Marshal.SizeOf(copyData));
-				Marshal.StructureToPtr(copyData, lParam, false);
-				foreach (IntPtr window in windows)
-					WindowManager.Send(window, 0x4A, IntPtr.Zero, lParam);
-				Marshal.FreeHGlobal(lParam);
-				Marshal.FreeHGlobal(copyData.lpData);
+					BitConverter.GetBytes(oids[i]).CopyTo(data, 8 * i + 4);
+				SendCopyData(windows, itemType, data);
 			}
 		}
 
