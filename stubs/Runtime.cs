@@ -44,7 +44,6 @@ namespace InTheHand.Runtime.InteropServices
 {
 	public enum VarEnum
 	{
-		VT_EMPTY = 0,
 		VT_I4 = 3,
 		VT_DATE = 7,
 		VT_BSTR = 8,
