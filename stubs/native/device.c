@@ -1,17 +1,23 @@
 /*
  * Stand-in for the device's native libraries, cemapi.dll and coredll.dll (one library serves both
- * names). Device memory lies below 2 GB, as on the 32-bit device: every block is mapped with
- * MAP_32BIT. MAPILogonEx hands on to the managed device through the hook it registers.
+ * names). Device memory lies below 2 GB, as on the 32-bit device: every block is mapped at a low
+ * address, asked for with MAP_FIXED_NOREPLACE from a cursor that steps through 256 MB to 2 GB and
+ * wraps round to reuse freed room. MAPILogonEx hands on to the managed device through the hook it
+ * registers.
  */
 #define _GNU_SOURCE
 #include <sys/mman.h>
 #include <pthread.h>
+#include <errno.h>
+#include <unistd.h>
 #include <stdint.h>
 #include <string.h>
 #include <strings.h>
 #include <stdlib.h>
 
 #define HEADER 16
+#define LOW_START ((uintptr_t)0x10000000)
+#define LOW_END ((uintptr_t)0x80000000)
 #define E_FAIL ((int)0x80004005)
 #define MAPI_E_NOT_ENOUGH_MEMORY ((int)0x8007000E)
 
@@ -19,11 +25,36 @@
 typedef struct block { uint32_t size; uint32_t next; uint32_t chained; uint32_t pad; } block;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static uintptr_t cursor = LOW_START;
 
+/* Tries each page-aligned hint from the cursor on; a kernel that takes the hint as a plain hint may answer elsewhere, which counts only below 2 GB. */
 static block *alloc_block(int cb)
 {
 	size_t size = (size_t)(cb < 0 ? 0 : cb) + HEADER;
-	void *p = mmap(NULL, size, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_32BIT, -1, 0);
+	size_t page = (size_t)sysconf(_SC_PAGESIZE);
+	size_t span = (size + page - 1) & ~(page - 1);
+	void *p = MAP_FAILED;
+	pthread_mutex_lock(&lock);
+	for (int wraps = 0; p == MAP_FAILED && wraps < 2;)
+	{
+		if (span > LOW_END - cursor)
+		{
+			cursor = LOW_START;
+			wraps++;
+			continue;
+		}
+		void *hint = (void *)cursor;
+		cursor += span;
+		p = mmap(hint, size, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_FIXED_NOREPLACE, -1, 0);
+		if (p == MAP_FAILED && errno != EEXIST)
+			break;
+		if (p != MAP_FAILED && (uintptr_t)p > LOW_END - size)
+		{
+			munmap(p, size);
+			p = MAP_FAILED;
+		}
+	}
+	pthread_mutex_unlock(&lock);
 	if (p == MAP_FAILED)
 		return NULL;
 	block *b = (block *)p;
