@@ -57,10 +57,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook.MessageInterception
         StartsWith = 0x00000007,
         EndsWith = 0x00000008
     }
-}
 
-namespace InTheHand.WindowsMobile.PocketOutlook.MessageInterception
-{
     /// <summary>
     /// Raises MessageReceived for each incoming SMS message that meets its condition, and deletes
     /// it from the store when its action is NotifyAndDelete.
