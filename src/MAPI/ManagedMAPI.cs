@@ -65,6 +65,7 @@ namespace InTheHand.MAPI
 				try
 				{
 					Logoff();
+					NativeMethods.MAPIUninitialize();
 				}
 				catch
 				{
@@ -297,15 +298,9 @@ namespace InTheHand.MAPI
 		/// <returns>Current row</returns>
 		public Row GetCurrentRow()
 		{
-			try
-			{
-				Row[] rows = QueryRows(1);
-				if (rows.Length > 0)
-					return rows[0];
-			}
-			catch (Exception)
-			{
-			}
+			Row[] rows = QueryRows(1);
+			if (rows.Length > 0)
+				return rows[0];
 			return null;
 		}
 
@@ -320,7 +315,8 @@ namespace InTheHand.MAPI
 			try
 			{
 				int vTableID = 76; //COM interface index for (IMAPITable::  QueryRows) Method
-				base.Invoke(vTableID, new object[] { rowCount, 0, ptrRow});
+				int hr = base.Invoke(vTableID, new object[] { rowCount, 0, ptrRow});
+				ComMarshal.ThrowExceptionForHR(hr);
 				IntPtr lpRow = (IntPtr)ptrRow.Target;
 				int rowsGot = Marshal.ReadInt32(lpRow, 0);
 			
@@ -377,7 +373,7 @@ namespace InTheHand.MAPI
 			public bool MoveNext() 
 			{
 				mPos++;
-				current = mTable.GetCurrentRow();
+				current = mTable[mPos];
 				if (current == null)
 					return false;
 				return true;
@@ -404,7 +400,7 @@ namespace InTheHand.MAPI
 			try
 			{
 				int vTableID = 76; //COM interface index for (IMsgStore::GetReceiveFolder) Method
-				int hr = base.Invoke(vTableID, new object[] { 0, NativeMethods.MAPI_UNICODE, hlpcbEntryID, hlppEntryID, 0});
+				int hr = base.Invoke(vTableID, new object[] { lpszMessageClass, ulFlags | NativeMethods.MAPI_UNICODE, hlpcbEntryID, hlppEntryID, 0});
 				ComMarshal.ThrowExceptionForHR(hr);
 
 				lppEntryID = (IntPtr)hlppEntryID.Target;
@@ -759,7 +755,7 @@ namespace InTheHand.MAPI
 			string result = "";
 			foreach (Property p in mProps)
 			{
-				result += p.PropertyId + ":" + p.Value.ToString() + "\r\n";
+				result += p.PropertyId + ":" + p.Value + "\r\n";
 			}
 			return result;
 		}

@@ -107,9 +107,15 @@ namespace InTheHand.MAPI
 			this.OpenProperty((uint)MessageProperty.Body, 0, 0, 1, out pStream);
 			Stream ss = new ComStream((IStream)Marshal2.GetTypedObjectForIUnknown(pStream, typeof(IStream)));
 			StreamReader sr = new StreamReader(ss, System.Text.Encoding.Unicode);
-			string result = sr.ReadToEnd();
-			sr.Close();
-			return result;
+			try
+			{
+				string result = sr.ReadToEnd();
+				return result;
+			}
+			finally
+			{
+				sr.Close();
+			}
 		}
 
 		/// <summary>
@@ -121,9 +127,15 @@ namespace InTheHand.MAPI
 			IntPtr pStream;
 			this.OpenProperty((uint)MessageProperty.Body, 0, 0, 3, out pStream);
 			Stream ss = new ComStream((IStream)Marshal2.GetTypedObjectForIUnknown(pStream, typeof(IStream)));
-			byte[] data = System.Text.Encoding.Unicode.GetBytes(value);
-			ss.Write(data, 0, data.Length);
-			ss.Close();
+			try
+			{
+				byte[] data = System.Text.Encoding.Unicode.GetBytes(value);
+				ss.Write(data, 0, data.Length);
+			}
+			finally
+			{
+				ss.Close();
+			}
 		}
 
 		/// <summary>

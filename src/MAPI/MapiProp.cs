@@ -84,7 +84,8 @@ namespace InTheHand.MAPI
 			
 			try
 			{
-				this.Invoke(20, hProperties, 0, hCount, hlppPropArray);
+				int hr = this.Invoke(20, hProperties, 0, hCount, hlppPropArray);
+				ComMarshal.ThrowExceptionForHR(hr);
 
 				Property[] props = new Property[(int)hCount.Target];
 				IntPtr array = (IntPtr)hlppPropArray.Target;
@@ -185,7 +186,8 @@ namespace InTheHand.MAPI
 			GCHandle hPropArray = GCHandle.Alloc(realProps, GCHandleType.Pinned);
 			try
 			{
-				this.Invoke(32, props.Length, hPropArray, IntPtr.Zero);
+				int hr = this.Invoke(32, props.Length, hPropArray, IntPtr.Zero);
+				ComMarshal.ThrowExceptionForHR(hr);
 			}
 			finally
 			{
@@ -200,7 +202,7 @@ namespace InTheHand.MAPI
 		[CLSCompliant(false)]
 		internal void DeleteProperties(UInt32[] propids, IntPtr lppProblems)
 		{
-			GCHandle hPidTagArray = GCHandle.Alloc(propids, GCHandleType.Pinned);
+			GCHandle hPidTagArray = GCHandle.Alloc(Property.PropTagArray(propids), GCHandleType.Pinned);
 			try
 			{
 				this.Invoke(36, hPidTagArray, IntPtr.Zero);
