@@ -68,6 +68,9 @@ public class EmailAccountTests
 			Assert.True(inbox == account.Folders["Inbox"].ItemId);
 			Assert.True(inbox != account.Outbox.ItemId);
 			Assert.Equal(32, inbox.ToString().Length);
+			Assert.Contains(account.Inbox.ItemId, new HashSet<ItemId> { inbox });
+			Assert.Equal(0, inbox.CompareTo(account.Inbox.ItemId));
+			Assert.NotEqual(0, inbox.CompareTo(new ItemId(new byte[] { 1, 2, 3 })));
 		}
 	}
 

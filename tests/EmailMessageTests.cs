@@ -70,6 +70,8 @@ public class EmailMessageTests
 			EmailMessage second = new EmailMessage();
 			second.To.Add(new Recipient("bob@example.org"));
 			second.Subject = "Two";
+			second.BodyText = "Second";
+			second.Update();
 			second.Send("Work");
 
 			EmailMessage third = new EmailMessage();
@@ -83,6 +85,7 @@ public class EmailMessageTests
 			Assert.Equal("First", sent.BodyText);
 			Assert.Equal(new[] { "ann@example.org" }, Addresses(sent.To));
 			Assert.Equal("Two", work.Outbox.Messages[1].Subject);
+			Assert.Equal(new[] { "bob@example.org" }, Addresses(work.Outbox.Messages[1].To));
 			Assert.Equal("Three", session.EmailAccounts[0].Outbox.Messages[0].Subject);
 		}
 	}

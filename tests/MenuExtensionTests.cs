@@ -47,6 +47,7 @@ public class MenuExtensionTests
 			other.Click += handler;
 			id = other.ApplicationLaunchId;
 			other.Dispose();
+			other.Dispose();
 			Assert.False(MenuExtension.IsApplicationLauncherEnabled(id));
 		}
 	}
@@ -71,8 +72,9 @@ public class MenuExtensionTests
 		menu.DisableApplicationLauncher();
 		Assert.False(MenuExtension.IsApplicationLauncherEnabled("MyApp"));
 		Assert.NotEqual("MyApp", menu.ApplicationLaunchId);
-		Assert.True(MenuExtension.IsApplicationLauncherEnabled(menu.ApplicationLaunchId));
+		string transient = menu.ApplicationLaunchId;
+		Assert.True(MenuExtension.IsApplicationLauncherEnabled(transient));
 		menu.Dispose();
-		Assert.False(MenuExtension.IsApplicationLauncherEnabled(menu.ApplicationLaunchId));
+		Assert.False(MenuExtension.IsApplicationLauncherEnabled(transient));
 	}
 }

@@ -77,5 +77,18 @@ public class SmsTests
 		SmsMessage message = Intercept(InterceptionAction.NotifyAndDelete, false, out inboxCount);
 		Assert.Equal("Your code is 1234", message.Body);
 		Assert.Equal(1, inboxCount);
+
+		// A handler that stops its own interceptor, on the pump thread, returns.
+		using (OutlookSession session = new OutlookSession())
+		{
+			MessageInterceptor once = new MessageInterceptor(InterceptionAction.Notify, false);
+			ManualResetEvent stopped = new ManualResetEvent(false);
+			MessageInterceptorEventHandler handler = null;
+			handler = delegate { once.MessageReceived -= handler; stopped.Set(); };
+			once.MessageReceived += handler;
+			Device.ReceiveSms("+447700900789", "Stop");
+			Assert.True(stopped.WaitOne(10000));
+			Thread.Sleep(1200);
+		}
 	}
 }

@@ -418,7 +418,6 @@ namespace InTheHand.MAPI
 	internal class NativeMethods
 	{
 		public const uint MAPI_UNICODE = 0x80000000;
-		internal const int MODRECIP_ADD = 0x00000002;
 
 		[DllImport("cemapi.dll", SetLastError=true)]
 		private static extern int MAPIAllocateBuffer(int cbSize, ref IntPtr lppBuffer);

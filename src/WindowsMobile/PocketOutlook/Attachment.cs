@@ -91,14 +91,15 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 				BinaryWriter output = new BinaryWriter(new FileStream(path, FileMode.CreateNew, FileAccess.Write));
 				byte[] buffer = new byte[128];
 				Stream data = AttachmentData;
-				int num = data.Read(buffer, 0, buffer.Length);
+				int num = data == null ? 0 : data.Read(buffer, 0, buffer.Length);
 				while (num > 0)
 				{
 					output.Write(buffer, 0, num);
 					num = data.Read(buffer, 0, buffer.Length);
 				}
 				output.Close();
-				data.Close();
+				if (data != null)
+					data.Close();
 			}
 		}
 

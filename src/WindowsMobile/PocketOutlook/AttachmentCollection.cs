@@ -150,8 +150,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
 		int IList.Add(object value) 
 		{
-			this.attachmentList.Add(value);
-			return this.attachmentList.IndexOf(value);
+			return this.attachmentList.Add(value);
 		}
 
 		void IList.Remove(object value) 
@@ -206,7 +205,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		/// <value>The sync root.</value>
 		public object SyncRoot
 		{
-			get { return null; }
+			get { return this; }
 		}
 		
 		object IList.this[int index]

@@ -38,9 +38,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             CeBlob blob = new CeBlob();
             blob.dwCount = Marshal.ReadInt32(p, 0);
-            // The new blob points at the same bytes, so disposing it frees them for every holder.
+            // The bytes stay with their owner: the new blob frees only its own copy of them.
             blob.lpByte = (IntPtr)Marshal.ReadInt32(p, 4);
-            return blob;
+            byte[] data = blob.Data;
+            blob.lpByte = IntPtr.Zero;
+            return new CeBlob(data);
         }
 
         public static implicit operator CeBlob(IntPtr p)

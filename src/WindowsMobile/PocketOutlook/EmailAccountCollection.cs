@@ -120,7 +120,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         object ICollection.SyncRoot
         {
-            get { return null; }
+            get { return this; }
         }
 
         #endregion

@@ -167,7 +167,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
             try
             {
-                message.ModifyRecipients(NativeMethods.MODRECIP_ADD, pl);
+                message.ModifyRecipients(0, pl);
 
             }
             finally
@@ -254,6 +254,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                         done = false;
                 }
 
+                Marshal2.ReleaseComObject(ipTab);
             }
         }
 

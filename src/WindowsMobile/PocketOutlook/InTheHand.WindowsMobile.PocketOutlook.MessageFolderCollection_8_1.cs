@@ -32,6 +32,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
 		internal void GetTable()
 		{
+			ReleaseTable();
 			folder.GetHierarchyTable(0, out table);
 			uint[] colsToSet = new uint[]{1, 0x0FFF0102u};
 			table.SetColumns(colsToSet, 0);

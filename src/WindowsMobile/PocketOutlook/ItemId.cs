@@ -87,7 +87,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 case IDType.PoomID:
                     return this.poomId;
                 case IDType.MapiID:
-                    return this.mapiId.GetHashCode();
+                    return this.ToString().GetHashCode();
                 default:
                     return 0;
             }
@@ -164,7 +164,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             if (this.idType == IDType.PoomID)
                 return this.poomId.CompareTo(((ItemId) obj).poomId);
             else
-                return new Guid(this.mapiId).CompareTo(new Guid(((ItemId) obj).mapiId));
+                return string.CompareOrdinal(this.ToString(), obj.ToString());
         }
 
         /// <summary>

@@ -235,21 +235,21 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                     }
 
                     string displayName = null;
-                    if (row[1].Value is string)
+                    if (row[4].Value is string)
                     {
-                        displayName = row[1].Value.ToString();
+                        displayName = row[4].Value.ToString();
                     }
 
                     string email = string.Empty;
-                    if (row[2].Value is string)
+                    if (row[1].Value is string)
                     {
-                        email = row[2].Value.ToString();
+                        email = row[1].Value.ToString();
                     }
 
                     string addType = null;
-                    if (row[3].Value is string)
+                    if (row[2].Value is string)
                     {
-                        addType = row[3].Value.ToString();
+                        addType = row[2].Value.ToString();
                     }
 
                     this.current = new Recipient(displayName, email, addType);

@@ -191,9 +191,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 {
                     resHandle.Free();
                     idHandle.Free();
+                    Marshal2.ReleaseComObject(srcFolder);
                 }
-
-                Marshal2.ReleaseComObject(srcFolder);
 
                 CloseNativeMessage();
                 RemoveId();

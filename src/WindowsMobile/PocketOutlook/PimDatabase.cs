@@ -44,11 +44,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 			if (!disposed)
 			{
 				// close any HANDLEs
-				foreach(CeDbTableInfo tableInfo in m_tables)
+				if (m_tables != null)
 				{
-					if (tableInfo.Handle != 0)
+					foreach(CeDbTableInfo tableInfo in m_tables)
 					{
-						PimDatabase.CloseHandle(tableInfo.Handle);
+						if (tableInfo.Handle != 0)
+						{
+							PimDatabase.CloseHandle(tableInfo.Handle);
+						}
 					}
 				}
 				m_tables = null;

@@ -21,7 +21,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 		internal const string WindowPrefix = "MenuExtension_";
 
 		/// <summary>
-		/// True while the pump loop runs. StopMessagePump waits for it to turn false.
+		/// True while the pump loop runs. StopMessagePump, unless called on the pump thread, waits
+		/// for it to turn false.
 		/// </summary>
 		static bool pumping = false;
 		/// <summary>
@@ -130,14 +131,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 		protected static void StopMessagePump()
 		{
 			// Posts 0x0012 to the first window, then waits until the loop exits and clears
-			// pumping.
+			// pumping; on the pump thread itself the loop exits once the caller returns.
 			if (pumping)
 			{
 				Microsoft.WindowsCE.Forms.Message message = new Microsoft.WindowsCE.Forms.Message();
 				message.HWnd = (IntPtr)windows[0];
 				message.Msg = 0x0012;
 				MessageWindow.PostMessage(ref message);
-				while (pumping)
+				while (pumping && Thread.CurrentThread != pumpThread)
 				{
 					Thread.Sleep(100);
 				}

@@ -124,7 +124,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 				// Only when the last handler is gone is the window disposed and a transient key
 				// deleted, with its id, so that Dispose does not delete it again. A persistent key
 				// survives.
-				if (privateClick == null)
+				if (privateClick == null && messageWindow != null)
 				{
 					messageWindow.Dispose();
 					messageWindow = null;
@@ -365,8 +365,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 			try
 			{
 				RegistryKey root = Registry.LocalMachine.OpenSubKey(registryBase);
-				root.DeleteSubKey(applicationLaunchId, true);
-				root.Close();
+				try
+				{
+					root.DeleteSubKey(applicationLaunchId, true);
+				}
+				finally
+				{
+					root.Close();
+				}
 			}
 			catch (Exception)
 			{
@@ -398,10 +404,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook.ContextMenus
 		/// <param name="disposing"></param>
 		protected void Dispose(bool disposing)
 		{
-			// Persistent keys are kept. Only a transient key with an id is removed.
+			// Persistent keys are kept. Only a transient key with an id is removed, with its id, so
+			// that a second Dispose does not delete it again.
 			if (!persistent && this.ApplicationLaunchId != null)
 			{
 				Unregister(applicationLaunchId);
+				applicationLaunchId = null;
 			}
 			if (messageWindow != null)
 				messageWindow.Dispose();

@@ -125,7 +125,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook.MessageInterception
 				message.HWnd = (IntPtr)windows[0];
 				message.Msg = 0x0012;
 				MessageWindow.PostMessage(ref message);
-				while (pumping)
+				while (pumping && Thread.CurrentThread != pumpThread)
 				{
 					Thread.Sleep(100);
 				}
