@@ -31,7 +31,7 @@ namespace InTheHand.MAPI
 			this.GetMessageStoresTable(0, ref lpTable);
 
 			IMAPITable mtbl = new IMAPITable(lpTable);
-			mtbl.SetColumns(new uint[] { 2, 0x0FFF0102 /* PR_ENTRYID */, 0x3001001F /* PR_DISPLAY_NAME */ }, 0);
+			mtbl.SetColumns(new uint[] { 2, (uint)MessageProperty.EntryID, (uint)MessageProperty.DisplayName }, 0);
 			
 			IntPtr pStore;
 			IntPtr pSmsStore;

@@ -24,7 +24,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 			get
 			{
 				ThrowExceptionIfNotValid();
-				return (string)MAPIUtilities.GetSingleProperty(this.store, 0x3001001F);
+				return (string)MAPIUtilities.GetSingleProperty(this.store, (uint)AccountProperty.DisplayName);
 			}
 		}
 

@@ -19,8 +19,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		internal Attachment(InTheHand.MAPI.IMAPIProp attach)
 		{
 			this.attachment = attach;
-			filename = (string)MAPIUtilities.GetSingleProperty(attachment, 0x3704001F);
-			this.length = (int)MAPIUtilities.GetSingleProperty(attachment, 0x0E200003);
+			filename = (string)MAPIUtilities.GetSingleProperty(attachment, (uint)MessageProperty.AttachmentFilename);
+			this.length = (int)MAPIUtilities.GetSingleProperty(attachment, (uint)MessageProperty.AttachmentSize);
 		}
 
 
@@ -116,7 +116,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 				}
 
 				System.IntPtr ptr;
-				this.attachment.OpenProperty(0x37010102, 0, 0, 1, out ptr);
+				this.attachment.OpenProperty((uint)MessageProperty.AttachmentDataBin, 0, 0, 1, out ptr);
 				if (ptr != System.IntPtr.Zero)
 				{
 					InTheHand.Runtime.InteropServices.ComTypes.IStream stm = (IStream)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(ptr, typeof(InTheHand.Runtime.InteropServices.ComTypes.IStream));

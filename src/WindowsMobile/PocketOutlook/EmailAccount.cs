@@ -82,7 +82,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (draftItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, 0x81040102);
+                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmDraftsEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
@@ -106,7 +106,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (inboxItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, 0x81060102);
+                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmInboxEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
@@ -130,7 +130,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (outboxItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, 0x35E20102);
+                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmOutboxEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
@@ -154,7 +154,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (sentItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, 0x35E40102);
+                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmSentmailEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
@@ -178,7 +178,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (deletedItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, 0x35E30102);
+                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmWasteBasketEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
@@ -217,7 +217,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             get
             {
                 ThrowExceptionIfNotValid();
-                return (string)MAPIUtilities.GetSingleProperty(this.store, 0x8117001F);
+                return (string)MAPIUtilities.GetSingleProperty(this.store, (uint)AccountProperty.CETransportName);
             }
         }
         
@@ -229,12 +229,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             get
             {
                 ThrowExceptionIfNotValid();
-                return (string)MAPIUtilities.GetSingleProperty(this.store, 0x8125001F);
+                return (string)MAPIUtilities.GetSingleProperty(this.store, (uint)AccountProperty.CEIncomingServer);
             }
             set
             {
                 ThrowExceptionIfNotValid();
-                MAPIUtilities.SetSingleProperty(this.store, 0x8125001F, value);
+                MAPIUtilities.SetSingleProperty(this.store, (uint)AccountProperty.CEIncomingServer, value);
             }
         }
 
@@ -246,12 +246,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             get
             {
                 ThrowExceptionIfNotValid();
-                return (string)MAPIUtilities.GetSingleProperty(this.store, 0x8126001F);
+                return (string)MAPIUtilities.GetSingleProperty(this.store, (uint)AccountProperty.CEOutgoingServer);
             }
             set
             {
                 ThrowExceptionIfNotValid();
-                MAPIUtilities.SetSingleProperty(this.store, 0x8126001F, value);
+                MAPIUtilities.SetSingleProperty(this.store, (uint)AccountProperty.CEOutgoingServer, value);
             }
         }
 
@@ -263,7 +263,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             get
             {
                 ThrowExceptionIfNotValid();
-                return (bool)MAPIUtilities.GetSingleProperty(this.store, 0x3400000B);
+                return (bool)MAPIUtilities.GetSingleProperty(this.store, (uint)AccountProperty.DefaultStore);
             }
         }
     }

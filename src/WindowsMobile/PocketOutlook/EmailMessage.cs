@@ -27,12 +27,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 this.OpenNativeMessage();
             
             // Set outgoing properties
-            MAPIUtilities.SetSingleProperty(message, 0x0037001F, this.subject);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.Subject, this.subject);
             MAPIUtilities.SetMessageBody(message, this.bodyText);
-            MAPIUtilities.SetSingleProperty(message, 0x00170003, (int) this.importance);
-            MAPIUtilities.SetSingleProperty(message, 0x002E0003, (int)this.sensitivity);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.Importance, (int) this.importance);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.OriginalSensitivity, (int)this.sensitivity);
 
-            MAPIUtilities.SetSingleProperty(message, 0x0C1F001F, this.parentFolder.account.Name);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.SenderEmailAddress, this.parentFolder.account.Name);
 
             this.SyncRecipients();
 
@@ -84,37 +84,26 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             uint propCount;
             IntPtr pvs;
             this.message.GetProps(new uint[] {
-                4, 0x0037001F,
-                0x00170003, 0x002E0003,
-                0x81080003 }, 0, out propCount, out pvs);
-            for (int j = 0; j < (long)propCount; j++)
+                4, (uint)MessageProperty.Subject,
+                (uint)MessageProperty.Importance, (uint)MessageProperty.OriginalSensitivity,
+                (uint)MessageProperty.ContentLengthEx }, 0, out propCount, out pvs);
+            for (int j = 0; j < propCount; j++)
             {
                 PropertyValue value = PropertyValue.FromHGlobal((IntPtr)(pvs.ToInt32() + j * 16));
-                uint propId = value.ID;
-                if (propId <= 0x002E0003)
+                switch (value.ID)
                 {
-                    switch (propId)
-                    {
-                        case 0x00170003:
-                            importance = (Importance) value.Value;
-                            break;
-                        case 0x002E0003:
-                            sensitivity = (Sensitivity) value.Value;
-                            break;
-                    }
-                    continue;
-                }
-                else
-                {
-                    if (propId != 0x0037001F)
-                    {
-                        if (propId == 0x81080003)
-                            size = (int)value.Value;
-                        continue;
-                    }
-                    else
+                    case (uint)MessageProperty.Importance:
+                        importance = (Importance) value.Value;
+                        break;
+                    case (uint)MessageProperty.OriginalSensitivity:
+                        sensitivity = (Sensitivity) value.Value;
+                        break;
+                    case (uint)MessageProperty.Subject:
                         subject = (string)value.Value;
-                    continue;
+                        break;
+                    case (uint)MessageProperty.ContentLengthEx:
+                        size = (int)value.Value;
+                        break;
                 }
             }
 
@@ -262,7 +251,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             // Used when opening an existing message
             IntPtr pComStream;
-            message.OpenProperty(0x81030102, 0, 0, 0, out pComStream);
+            message.OpenProperty((uint)MessageProperty.CEMimeText, 0, 0, 0, out pComStream);
             if (pComStream != IntPtr.Zero)
             {
                 // Create a Stream object from the pointer
@@ -405,16 +394,16 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             int messageStatus = 128 * 1024;
 
             // Set outgoing properties
-            MAPIUtilities.SetSingleProperty(message, 0x0E070003, messageFlags);
-            MAPIUtilities.SetSingleProperty(message, 0x0E170003, messageStatus);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.MessageFlags, messageFlags);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.MessageStatus, messageStatus);
 
 			if (this.Subject != null)
-                MAPIUtilities.SetSingleProperty(message, 0x0037001F, this.subject);
+                MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.Subject, this.subject);
 
             MAPIUtilities.SetMessageBody(message, this.bodyText);
 
-            MAPIUtilities.SetSingleProperty(message, 0x00170003, (int)this.importance);
-            MAPIUtilities.SetSingleProperty(message, 0x002E0003, (int)this.sensitivity);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.Importance, (int)this.importance);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.OriginalSensitivity, (int)this.sensitivity);
 
             this.WriteAttachments();
 
@@ -441,7 +430,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         private void ReadAttachments()
         {
-            object hasAttach = MAPIUtilities.GetSingleProperty(message, 0x0E1B000B);
+            object hasAttach = MAPIUtilities.GetSingleProperty(message, (uint)MessageProperty.HasAttachments);
 
             if (hasAttach != null && (bool)hasAttach)
             {
@@ -493,12 +482,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
                                 file.attachment = attach;
 
-                                MAPIUtilities.SetSingleProperty(attach, 0x37050003, (int)AttachMethod.ATTACH_BY_VALUE);
-                                MAPIUtilities.SetSingleProperty(attach, 0x3704001F, Path.GetFileName(file.Name));
+                                MAPIUtilities.SetSingleProperty(attach, (uint)MessageProperty.AttachmentMethod, (int)AttachMethod.ATTACH_BY_VALUE);
+                                MAPIUtilities.SetSingleProperty(attach, (uint)MessageProperty.AttachmentFilename, Path.GetFileName(file.Name));
                                 BinaryReader reader = new BinaryReader(new FileStream(file.Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
 
                                 //write the file in blocks
-                                attach.OpenProperty(0x37010102, 0, 0, 1, out IntPtr dataStream);
+                                attach.OpenProperty((uint)MessageProperty.AttachmentDataBin, 0, 0, 1, out IntPtr dataStream);
                                 if (dataStream != IntPtr.Zero)
                                 {
                                     IStream attachStream = (IStream)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(dataStream, typeof(IStream));

@@ -52,7 +52,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         public EmailMessageFolder AddNew(string name)
         {
-            folder.CreateFolder(0, name, 0, 0, 0x80000000, out IMAPIFolder newFolder);       
+            folder.CreateFolder(0, name, 0, 0, NativeMethods.MAPI_UNICODE, out IMAPIFolder newFolder);       
 
             if (newFolder != null)
                  return new EmailMessageFolder((EmailAccount)account, newFolder);

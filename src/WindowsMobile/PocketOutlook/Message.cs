@@ -57,12 +57,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             IntPtr props;
 
             this.message.GetProps(new UInt32[] {6,
-												0x0C1F001F,
-											    0x0C1A001F,
-											    0x0E070003,
-											    0x0E060040,
-											    0x30080040,
-											    0x0E170003},
+												(uint)MessageProperty.SenderEmailAddress,
+											    (uint)MessageProperty.SenderName,
+											    (uint)MessageProperty.MessageFlags,
+											    (uint)MessageProperty.MessageDeliveryTime,
+											    (uint)MessageProperty.LastModificationTime,
+											    (uint)MessageProperty.MessageStatus},
                                   0, out count, out props);
 
             for (int i = 0; i < count; ++i)
@@ -70,23 +70,23 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 PropertyValue val = PropertyValue.FromHGlobal((IntPtr)(props.ToInt32() + (i * 16)));
                 switch (val.ID)
                 {
-                    case 0x0C1F001F:
+                    case (uint)MessageProperty.SenderEmailAddress:
                         address = (string)val.Value;
                         break;
-                    case 0x0C1A001F:
+                    case (uint)MessageProperty.SenderName:
                         name = (string)val.Value;
                         break;
-                    case 0x0E070003:
+                    case (uint)MessageProperty.MessageFlags:
                         int flags = (int)val.Value;
                         read = (flags & 1) != 0;
                         break;
-                    case 0x0E060040:
+                    case (uint)MessageProperty.MessageDeliveryTime:
                         received = (DateTime)val.Value;
                         break;
-                    case 0x30080040:
+                    case (uint)MessageProperty.LastModificationTime:
                         lastModified = (DateTime)val.Value;
                         break;
-                    case 0x0E170003:
+                    case (uint)MessageProperty.MessageStatus:
                         this.status = (MSGSTATUS)val.Value;
                         break;
                     default:
@@ -120,7 +120,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             mapiFolder.CreateMessage(0, 0x01000000, out unknown);
             this.message = (IMessage)Marshal2.GetTypedObjectForIUnknown(unknown, typeof(IMessage));
 
-            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, 0x0FFF0102);
+            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.EntryID);
 
             this.id = new ItemId(sourceKey);
         }
@@ -215,7 +215,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 OpenNativeMessage();
             }
 
-            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, 0x0E090102);
+            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.ParentEntryID);
 
             int type;
             IntPtr unknown;
@@ -235,7 +235,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         internal void SavePropertiesToNativeObject()
         {
-            int flags = (int)MAPIUtilities.GetSingleProperty(message, 0x0E070003);
+            int flags = (int)MAPIUtilities.GetSingleProperty(message, (uint)MessageProperty.MessageFlags);
             if (read)
             {
                 flags |= 1;
@@ -244,12 +244,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 flags &= ~1;
             }
-            MAPIUtilities.SetSingleProperty(message, 0x0E070003, flags);
+            MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.MessageFlags, flags);
 
             if (this.fromRecipient != null)
             {
-                MAPIUtilities.SetSingleProperty(message, 0x0C1A001F, this.fromRecipient.Name);
-                MAPIUtilities.SetSingleProperty(message, 0x0C1F001F, this.fromRecipient.Address);
+                MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.SenderName, this.fromRecipient.Name);
+                MAPIUtilities.SetSingleProperty(message, (uint)MessageProperty.SenderEmailAddress, this.fromRecipient.Address);
             }
         }
 

@@ -29,7 +29,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		{
 			get
 			{
-				folder.contents.SetColumns(new uint[] { 1, 0x0FFF0102 }, 0);
+				folder.contents.SetColumns(new uint[] { 1, (uint)MessageProperty.EntryID }, 0);
 				folder.contents.SeekRow(0, index, 0);
 				PropertyValue[] row = MAPIUtilities.GetSingleRow(folder.contents);
 				if (index < 0 || row.Length == 0)

@@ -16,13 +16,13 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
         public ItemId ItemId
         {
-            get { return new ItemId((byte[])MAPIUtilities.GetSingleProperty(folder, 0x0FFF0102)); }
+            get { return new ItemId((byte[])MAPIUtilities.GetSingleProperty(folder, (uint)MessageProperty.EntryID)); }
         }
 
         public string Name
         {
-            get { return (string)MAPIUtilities.GetSingleProperty(folder, 0x3001001F); }
-            set { MAPIUtilities.SetSingleProperty(folder, 0x3001001F, value); }
+            get { return (string)MAPIUtilities.GetSingleProperty(folder, (uint)MessageProperty.DisplayName); }
+            set { MAPIUtilities.SetSingleProperty(folder, (uint)MessageProperty.DisplayName, value); }
         }
 
         internal MessageFolder(Account parentAccount, IMAPIFolder folder)

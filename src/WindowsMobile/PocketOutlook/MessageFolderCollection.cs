@@ -24,7 +24,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		internal MessageFolderCollection(Account account)
 		{
 			this.account = account;
-			byte[] foldID = (byte[])MAPIUtilities.GetSingleProperty(account.store, 0x35E00102u);
+			byte[] foldID = (byte[])MAPIUtilities.GetSingleProperty(account.store, (uint)AccountProperty.IpmSubtreeEntryID);
 			IntPtr folderPtr = IntPtr.Zero;
 			MAPIUtilities.MessageStore.session.OpenEntry(foldID.Length, foldID, 0, 0, out int objectType, out folderPtr);
 			folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(folderPtr, typeof(IMAPIFolder));
@@ -34,7 +34,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		{
 			ReleaseTable();
 			folder.GetHierarchyTable(0, out table);
-			uint[] colsToSet = new uint[]{1, 0x0FFF0102u};
+			uint[] colsToSet = new uint[]{1, (uint)MessageProperty.EntryID};
 			table.SetColumns(colsToSet, 0);
 		}
 

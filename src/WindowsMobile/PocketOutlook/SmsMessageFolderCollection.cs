@@ -68,7 +68,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         public new SmsMessageFolder AddNew (string name)
         {
             IMAPIFolder msgFolder;
-            this.folder.CreateFolder(0, name, 0, 0, 0x80000000, out msgFolder);
+            this.folder.CreateFolder(0, name, 0, 0, NativeMethods.MAPI_UNICODE, out msgFolder);
 
             if (msgFolder != null)
                 return (new SmsMessageFolder((SmsAccount)this.account, msgFolder));
