@@ -11,8 +11,8 @@ namespace InTheHand.MAPI
 	/// </summary>
 	internal class MapiSession : ComObject
 	{
-		SmsAccount sa;
-		EmailAccountCollection eac;
+		SmsAccount smsAccount;
+		EmailAccountCollection emailAccounts;
 		bool loggedOn = true;
 
 		private IntPtr pMdb = IntPtr.Zero;
@@ -25,7 +25,7 @@ namespace InTheHand.MAPI
 			hr = NativeMethods.MAPILogonEx(0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref pointer);
 			ComMarshal.ThrowExceptionForHR(hr);
 			
-			eac = new EmailAccountCollection();
+			emailAccounts = new EmailAccountCollection();
 			
 			IntPtr lpTable = IntPtr.Zero;
 			this.GetMessageStoresTable(0, ref lpTable);
@@ -42,7 +42,7 @@ namespace InTheHand.MAPI
 					pStore = IntPtr.Zero;
 					OpenMsgStore(0, 16, (byte[])row[0].Value, IntPtr.Zero, 0, ref pStore);
 					
-					eac.Add(new EmailAccount(new MsgStore(pStore)));
+					emailAccounts.Add(new EmailAccount(new MsgStore(pStore)));
 					
 				}
 				else if (row[1].Value.ToString().CompareTo("SMS") == 0)
@@ -50,7 +50,7 @@ namespace InTheHand.MAPI
 					pSmsStore = IntPtr.Zero;
 					OpenMsgStore(0, 16, (byte[])row[0].Value, IntPtr.Zero, 0, ref pSmsStore);
 					
-					sa = new SmsAccount(new MsgStore(pSmsStore));
+					smsAccount = new SmsAccount(new MsgStore(pSmsStore));
 					
 				}
 			}
@@ -180,12 +180,12 @@ namespace InTheHand.MAPI
 
 		public SmsAccount SmsAccount
 		{
-			get { return sa; }
+			get { return smsAccount; }
 		}
 
 		public EmailAccountCollection EmailAccounts
 		{
-			get { return eac; }
+			get { return emailAccounts; }
 		}
 
 	}
@@ -225,9 +225,7 @@ namespace InTheHand.MAPI
 				{
 					int vTableID = 36; //COM interface index for (IMAPITable:: GetRowCount) Method
 					base.Invoke(vTableID, new object[] { ulFlags, handle});
-					int val1 = (int)handle.Target;	
-
-					lpulCount = (uint)val1;
+					lpulCount = (uint)(int)handle.Target;
 				}
 				finally
 				{
@@ -252,16 +250,16 @@ namespace InTheHand.MAPI
 		{
 			get
 			{
-				GCHandle n = GCHandle.Alloc(0, GCHandleType.Pinned);
-				GCHandle d = GCHandle.Alloc(0, GCHandleType.Pinned);
-				GCHandle h = GCHandle.Alloc(0, GCHandleType.Pinned);
+				GCHandle row = GCHandle.Alloc(0, GCHandleType.Pinned);
+				GCHandle numerator = GCHandle.Alloc(0, GCHandleType.Pinned);
+				GCHandle denominator = GCHandle.Alloc(0, GCHandleType.Pinned);
 				try
 				{
 					int vTableID = 48; //COM interface index for (IMAPITable:: QueryPosition) Method
-					base.Invoke(vTableID, new object[] { n, d, h});
+					base.Invoke(vTableID, new object[] { row, numerator, denominator});
 					
-					int lpulNum = (int)d.Target;
-					int lpulDen = (int)h.Target;
+					int lpulNum = (int)numerator.Target;
+					int lpulDen = (int)denominator.Target;
 				
 					if (lpulDen==0)
 						return 0;
@@ -270,9 +268,9 @@ namespace InTheHand.MAPI
 				}
 				finally
 				{
-					n.Free();
-					d.Free();
-					h.Free();
+					row.Free();
+					numerator.Free();
+					denominator.Free();
 				}
 			}
 		}
@@ -329,7 +327,7 @@ namespace InTheHand.MAPI
 					Property[] aProp = new Property[colsGot];
 					for (int propIndex=0; propIndex<colsGot; propIndex++)
 					{
-						aProp[propIndex] = new Property((IntPtr)(((int)((IntPtr)lpProps)) + (16 * propIndex)));
+						aProp[propIndex] = new Property((IntPtr)((int)lpProps + (16 * propIndex)));
 					}
 					
 					rows[rowIndex] = new Row(aProp);
@@ -367,7 +365,7 @@ namespace InTheHand.MAPI
 
 			public object Current 
 			{
-				get { return current; ; }
+				get { return current; }
 			}
             
 			public bool MoveNext() 
@@ -537,7 +535,7 @@ namespace InTheHand.MAPI
 					mValue = (BitConverter.ToInt32(tProperty, 8) == 0) ? false : true;
 					break;
 				case MessagePropertyType.Currency:
-					long cy = (long)BitConverter.ToInt64(tProperty, 8);
+					long cy = BitConverter.ToInt64(tProperty, 8);
 					mValue = ComDecimal.FromOACurrency(cy);
 					break;
 				case MessagePropertyType.AppTime:
@@ -549,7 +547,7 @@ namespace InTheHand.MAPI
 					mValue = DateTime.FromFileTime(filetime);
 					break;
 				case MessagePropertyType.Binary:
-					int count = (int)BitConverter.ToInt32(tProperty, 8);					
+					int count = BitConverter.ToInt32(tProperty, 8);					
 					IntPtr lpBinary = (IntPtr)BitConverter.ToInt32(tProperty, 12);
 					byte[] arBin = new byte[count];					
 					Marshal.Copy(lpBinary, arBin, 0, count);

@@ -159,22 +159,22 @@ namespace InTheHand.MAPI
 		/// </example>
 		internal void MoveMessage(ItemId entryId, IMAPIFolder destFolder)
 		{
-			GCHandle hBinary = GCHandleHelper.Alloc(entryId.mapiId);
-			byte[] bah = new byte[8];
-			BitConverter.GetBytes(16).CopyTo(bah, 0);
-			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hBinary).ToInt32()).CopyTo(bah, 4);
-			GCHandle hMapiBinaryArray = GCHandleHelper.Alloc(bah);
-			byte[] whole = new byte[16]; //length of this struct
-			BitConverter.GetBytes(1).CopyTo(whole, 0);
-			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hMapiBinaryArray).ToInt32()).CopyTo(whole, 4);
+			GCHandle hEntryId = GCHandleHelper.Alloc(entryId.mapiId);
+			byte[] binary = new byte[8];
+			BitConverter.GetBytes(16).CopyTo(binary, 0);
+			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hEntryId).ToInt32()).CopyTo(binary, 4);
+			GCHandle hBinary = GCHandleHelper.Alloc(binary);
+			byte[] entryList = new byte[16]; //length of this struct
+			BitConverter.GetBytes(1).CopyTo(entryList, 0);
+			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hBinary).ToInt32()).CopyTo(entryList, 4);
 			try
 			{
-				this.CopyMessages(whole, 0, destFolder, 0, 0, 1);
+				this.CopyMessages(entryList, 0, destFolder, 0, 0, 1);
 			}
 			finally
 			{
-				hMapiBinaryArray.Free();
 				hBinary.Free();
+				hEntryId.Free();
 			}
 		}
 
@@ -206,22 +206,22 @@ namespace InTheHand.MAPI
 		/// </example>
 		internal void DeleteMessage(ItemId entryId)
 		{
-			GCHandle hBinary = GCHandleHelper.Alloc(entryId.mapiId);
-			byte[] bah = new byte[8];
-			BitConverter.GetBytes(16).CopyTo(bah, 0);
-			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hBinary).ToInt32()).CopyTo(bah, 4);
-			GCHandle hMapiBinaryArray = GCHandleHelper.Alloc(bah);
-			byte[] whole = new byte[16]; //length of this struct
-			BitConverter.GetBytes(1).CopyTo(whole, 0);
-			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hMapiBinaryArray).ToInt32()).CopyTo(whole, 4);
+			GCHandle hEntryId = GCHandleHelper.Alloc(entryId.mapiId);
+			byte[] binary = new byte[8];
+			BitConverter.GetBytes(16).CopyTo(binary, 0);
+			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hEntryId).ToInt32()).CopyTo(binary, 4);
+			GCHandle hBinary = GCHandleHelper.Alloc(binary);
+			byte[] entryList = new byte[16]; //length of this struct
+			BitConverter.GetBytes(1).CopyTo(entryList, 0);
+			BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(hBinary).ToInt32()).CopyTo(entryList, 4);
 			try
 			{
-				DeleteMessages(whole, 0, 0, 0);
+				DeleteMessages(entryList, 0, 0, 0);
 			}
 			finally
 			{
-				hMapiBinaryArray.Free();
 				hBinary.Free();
+				hEntryId.Free();
 			}
 		}
 

@@ -91,11 +91,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 				BinaryWriter output = new BinaryWriter(new FileStream(path, FileMode.CreateNew, FileAccess.Write));
 				byte[] buffer = new byte[128];
 				Stream data = AttachmentData;
-				int num = data == null ? 0 : data.Read(buffer, 0, buffer.Length);
-				while (num > 0)
+				int bytesRead = data == null ? 0 : data.Read(buffer, 0, buffer.Length);
+				while (bytesRead > 0)
 				{
-					output.Write(buffer, 0, num);
-					num = data.Read(buffer, 0, buffer.Length);
+					output.Write(buffer, 0, bytesRead);
+					bytesRead = data.Read(buffer, 0, buffer.Length);
 				}
 				output.Close();
 				if (data != null)

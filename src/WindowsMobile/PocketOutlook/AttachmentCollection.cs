@@ -145,7 +145,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		/// <returns>An enumerator that can iterate through the collection of <see cref="Attachment"/>.</returns>
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-    		return (IEnumerator)(new AttachmentCollectionEnumerator(this));
+    		return new AttachmentCollectionEnumerator(this);
 		}
 
 		int IList.Add(object value) 
@@ -210,7 +210,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 		
 		object IList.this[int index]
 		{
-			get { return (Attachment)attachmentList[index]; }
+			get { return attachmentList[index]; }
 			set { attachmentList[index] = value; }
 		}
 

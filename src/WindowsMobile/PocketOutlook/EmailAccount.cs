@@ -82,12 +82,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (draftItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmDraftsEntryID);
+                    byte[] folderId = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmDraftsEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
-                    MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length,
-                        sourceKey, 0, 0, out type, out newFolderUnknown);
+                    MAPIUtilities.MessageStore.session.OpenEntry(folderId.Length,
+                        folderId, 0, 0, out type, out newFolderUnknown);
 
                     IMAPIFolder folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(newFolderUnknown, typeof(IMAPIFolder));
                     draftItems = new EmailMessageFolder(this, folder);
@@ -106,12 +106,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (inboxItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmInboxEntryID);
+                    byte[] folderId = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmInboxEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
-                    MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length,
-                        sourceKey, 0, 0, out type, out newFolderUnknown);
+                    MAPIUtilities.MessageStore.session.OpenEntry(folderId.Length,
+                        folderId, 0, 0, out type, out newFolderUnknown);
 
                     IMAPIFolder folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(newFolderUnknown, typeof(IMAPIFolder));
                     inboxItems = new EmailMessageFolder(this, folder);
@@ -130,12 +130,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (outboxItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmOutboxEntryID);
+                    byte[] folderId = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmOutboxEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
-                    MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length,
-                        sourceKey, 0, 0, out type, out newFolderUnknown);
+                    MAPIUtilities.MessageStore.session.OpenEntry(folderId.Length,
+                        folderId, 0, 0, out type, out newFolderUnknown);
 
                     IMAPIFolder folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(newFolderUnknown, typeof(IMAPIFolder));
                     outboxItems = new EmailMessageFolder(this, folder);
@@ -154,12 +154,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (sentItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmSentmailEntryID);
+                    byte[] folderId = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmSentmailEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
-                    MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length,
-                        sourceKey, 0, 0, out type, out newFolderUnknown);
+                    MAPIUtilities.MessageStore.session.OpenEntry(folderId.Length,
+                        folderId, 0, 0, out type, out newFolderUnknown);
 
                     IMAPIFolder folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(newFolderUnknown, typeof(IMAPIFolder));
                     sentItems = new EmailMessageFolder(this, folder);
@@ -178,12 +178,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (deletedItems == null)
                 {
-                    byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmWasteBasketEntryID);
+                    byte[] folderId = (byte[])MAPIUtilities.GetSingleProperty(store, (uint)AccountProperty.IpmWasteBasketEntryID);
 
                     int type;
                     IntPtr newFolderUnknown;
-                    MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length,
-                        sourceKey, 0, 0, out type, out newFolderUnknown);
+                    MAPIUtilities.MessageStore.session.OpenEntry(folderId.Length,
+                        folderId, 0, 0, out type, out newFolderUnknown);
 
                     IMAPIFolder folder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(newFolderUnknown, typeof(IMAPIFolder));
                     deletedItems = new EmailMessageFolder(this, folder);

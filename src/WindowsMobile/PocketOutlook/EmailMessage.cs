@@ -195,8 +195,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
             if (ipTab != null)
             {
-                bool done = true;
-                while (done)
+                bool moreRows = true;
+                while (moreRows)
                 {
                     // read 1 rows...
                     PropertyValue[] rows = MAPIUtilities.GetSingleRow(ipTab);
@@ -240,7 +240,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                         }
                     }
                     else
-                        done = false;
+                        moreRows = false;
                 }
 
                 Marshal2.ReleaseComObject(ipTab);
@@ -260,12 +260,12 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 StreamReader sr = new StreamReader(retStream, Encoding.ASCII);
                 string line = sr.ReadLine();
 
-                bool Body = false;
+                bool inBody = false;
                 StringBuilder tempText = new StringBuilder();
 
                 while (line != null)
                 {
-                    if (Body)
+                    if (inBody)
                     {
                         tempText.Append(line + "\r\n");
                     }
@@ -278,7 +278,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                                 sr.Close();
                                 return;
                             }
-                            Body = true;
+                            inBody = true;
                         }
                         else
                         {
@@ -447,9 +447,9 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                         IntPtr pAttach;
                         message.OpenAttach((int)attachList[0].Value, IntPtr.Zero, 0, out pAttach);
 
-                        IMAPIProp msg = (IMAPIProp)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(pAttach, typeof(IMAPIProp));
+                        IMAPIProp attach = (IMAPIProp)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(pAttach, typeof(IMAPIProp));
 
-                        this.Attachments.Add(new Attachment(msg));
+                        this.Attachments.Add(new Attachment(attach));
 
                         attachList = MAPIUtilities.GetSingleRow(attachTable);
                     }
@@ -463,7 +463,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             if (this.Attachments.Count > 0)
             {
-                int iParm = 0;
+                int attachmentNumber = 0;
                 IMAPIProp attach;
 
                 byte[] scoopBytes = new byte[512];
@@ -476,7 +476,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                         {
                             if (File.Exists(file.Name))
                             {
-                                message.CreateAttach(0, 0, out iParm, out IntPtr pAttach);
+                                message.CreateAttach(0, 0, out attachmentNumber, out IntPtr pAttach);
 
                                 attach = (IMAPIProp)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(pAttach, typeof(IMAPIProp));
 

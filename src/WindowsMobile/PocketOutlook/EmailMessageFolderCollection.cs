@@ -183,11 +183,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                     if (props.Length < 1)
                         return false;
 
-                    int complete;
+                    int objectType;
 
                     byte[] id = (byte[])props[0].Value;
 
-                    MAPIUtilities.MessageStore.session.OpenEntry(id.Length, id, 0, 0, out complete, out IntPtr instance);
+                    MAPIUtilities.MessageStore.session.OpenEntry(id.Length, id, 0, 0, out objectType, out IntPtr instance);
                     
                     IMAPIFolder folder = (IMAPIFolder)InTheHand.Runtime.InteropServices.Marshal2.GetTypedObjectForIUnknown(instance, typeof(IMAPIFolder));
                     current = new EmailMessageFolder((EmailAccount)mCollection.account, folder);

@@ -120,9 +120,9 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             mapiFolder.CreateMessage(0, 0x01000000, out unknown);
             this.message = (IMessage)Marshal2.GetTypedObjectForIUnknown(unknown, typeof(IMessage));
 
-            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.EntryID);
+            byte[] entryId = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.EntryID);
 
-            this.id = new ItemId(sourceKey);
+            this.id = new ItemId(entryId);
         }
 
         ~Message()
@@ -141,14 +141,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 IMAPIFolder srcFolder = this.GetParentFolder();
                 GCHandle idHandle = GCHandleHelper.Alloc(this.id.mapiId);
 
-                byte[] restriction = new byte[8];
-                BitConverter.GetBytes(id.mapiId.Length).CopyTo(restriction, 0);
-                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(idHandle).ToInt32()).CopyTo(restriction, 4);
-                GCHandle resHandle = GCHandleHelper.Alloc(restriction);
+                byte[] binary = new byte[8];
+                BitConverter.GetBytes(id.mapiId.Length).CopyTo(binary, 0);
+                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(idHandle).ToInt32()).CopyTo(binary, 4);
+                GCHandle binaryHandle = GCHandleHelper.Alloc(binary);
 
                 byte[] entries = new byte[16];
                 BitConverter.GetBytes(1).CopyTo(entries, 0); //cEntries
-                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(resHandle).ToInt32()).CopyTo(entries, 4); //lpbin
+                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(binaryHandle).ToInt32()).CopyTo(entries, 4); //lpbin
 
                 try
                 {
@@ -156,7 +156,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 }
                 finally
                 {
-                    resHandle.Free();
+                    binaryHandle.Free();
 
                     idHandle.Free();
                     Marshal2.ReleaseComObject(srcFolder);
@@ -174,14 +174,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 IMAPIFolder srcFolder = this.GetParentFolder();
                 GCHandle idHandle = GCHandleHelper.Alloc(this.id.mapiId);
 
-                byte[] restriction = new byte[8];
-                BitConverter.GetBytes(id.mapiId.Length).CopyTo(restriction, 0);
-                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(idHandle).ToInt32()).CopyTo(restriction, 4);
-                GCHandle resHandle = GCHandleHelper.Alloc(restriction);
+                byte[] binary = new byte[8];
+                BitConverter.GetBytes(id.mapiId.Length).CopyTo(binary, 0);
+                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(idHandle).ToInt32()).CopyTo(binary, 4);
+                GCHandle binaryHandle = GCHandleHelper.Alloc(binary);
 
                 byte[] entries = new byte[1 * 8];
                 BitConverter.GetBytes(1).CopyTo(entries, 0); //cEntries
-                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(resHandle).ToInt32()).CopyTo(entries, 4); //lpbin
+                BitConverter.GetBytes(GCHandleHelper.AddrOfPinnedObject(binaryHandle).ToInt32()).CopyTo(entries, 4); //lpbin
 
                 try
                 {
@@ -189,7 +189,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 }
                 finally
                 {
-                    resHandle.Free();
+                    binaryHandle.Free();
                     idHandle.Free();
                     Marshal2.ReleaseComObject(srcFolder);
                 }
@@ -215,11 +215,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                 OpenNativeMessage();
             }
 
-            byte[] sourceKey = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.ParentEntryID);
+            byte[] parentId = (byte[])MAPIUtilities.GetSingleProperty(this.message, (uint)MessageProperty.ParentEntryID);
 
             int type;
             IntPtr unknown;
-            MAPIUtilities.MessageStore.session.OpenEntry(sourceKey.Length, sourceKey, 0, 0, out type, out unknown);
+            MAPIUtilities.MessageStore.session.OpenEntry(parentId.Length, parentId, 0, 0, out type, out unknown);
             InTheHand.MAPI.IMAPIFolder mapiFolder = (InTheHand.MAPI.IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(unknown, typeof(InTheHand.MAPI.IMAPIFolder));
 
             return mapiFolder;

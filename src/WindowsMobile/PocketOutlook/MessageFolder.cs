@@ -60,8 +60,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             get
             {
-                this.contents.GetRowCount(0, out uint nop); 
-                return Convert.ToInt32(nop);
+                this.contents.GetRowCount(0, out uint count); 
+                return Convert.ToInt32(count);
             }
         }
 

@@ -50,7 +50,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             get
             {
-                foreach (SmsMessageFolder msgFolder in (IEnumerable)this)
+                foreach (SmsMessageFolder msgFolder in this)
                 {
                     if (msgFolder.Name == name)
                         return msgFolder;
@@ -115,10 +115,8 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
                 if (!Utilities.IsMagneto)
                 {
-                    foreach (object o in (IEnumerable)this)
+                    foreach (SmsMessageFolder msgFolder in this)
                     {
-                        SmsMessageFolder msgFolder = (SmsMessageFolder)o;
-
                         n++;
                     }
                 }
@@ -151,7 +149,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         {
             int i = index;
 
-            foreach (SmsMessageFolder msgFolder in (IEnumerable)this)
+            foreach (SmsMessageFolder msgFolder in this)
             {
                 array.SetValue(msgFolder, i);
                 i++;
@@ -216,14 +214,14 @@ namespace InTheHand.WindowsMobile.PocketOutlook
                     if (values.Length < 1)
                         return false;
                     
-                    int cb = 0;
-                    IntPtr lpentryid;
+                    int objectType = 0;
+                    IntPtr instance;
 
                     byte[] eid = (byte[])values[0].Value;
 
-                    MAPIUtilities.MessageStore.session.OpenEntry(eid.Length, eid, 0, 0, out cb, out lpentryid);
+                    MAPIUtilities.MessageStore.session.OpenEntry(eid.Length, eid, 0, 0, out objectType, out instance);
 
-                    IMAPIFolder msgFolder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(lpentryid, typeof(IMAPIFolder));
+                    IMAPIFolder msgFolder = (IMAPIFolder)Marshal2.GetTypedObjectForIUnknown(instance, typeof(IMAPIFolder));
 
                     this.current = new SmsMessageFolder((SmsAccount)mCollection.account, msgFolder);
 
