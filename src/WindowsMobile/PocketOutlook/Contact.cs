@@ -12,7 +12,7 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         #region Constructors
 
         public Contact()
-            : this((Folder)Utilities.PoomStore.Contacts)
+            : this(Utilities.PoomStore.Contacts)
         {
             isAdded = false;
             addedRefCount = true;

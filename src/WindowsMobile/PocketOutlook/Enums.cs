@@ -312,10 +312,10 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 
     internal enum RecipientCollectionType
     {
-        To = (int)1,
-        Cc = (int)2,
-        Bcc = (int)3,
-        ReplyTo = (int)4
+        To = 1,
+        Cc = 2,
+        Bcc = 3,
+        ReplyTo = 4
     }
 
     /// <summary>
