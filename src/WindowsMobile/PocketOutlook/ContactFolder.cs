@@ -3,10 +3,10 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 	/// <summary>
 	/// This class represents a Contacts folder containing <see cref="Contact"/> items.
 	/// </summary>
-	public class ContactFolder : InTheHand.WindowsMobile.PocketOutlook.Folder
+	public class ContactFolder : Folder
 	{
-		internal ContactFolder(InTheHand.PimStore.IPOutlookApp application)
-			: base(application, InTheHand.WindowsMobile.PocketOutlook.FolderType.Contact)
+		internal ContactFolder(PimStore.IPOutlookApp application)
+			: base(application, FolderType.Contact)
 		{ }
 
 		/// <summary>
@@ -20,13 +20,13 @@ namespace InTheHand.WindowsMobile.PocketOutlook
 				{
 					if (folder == null)
 					{
-						application.GetDefaultFolder(InTheHand.WindowsMobile.PocketOutlook.FolderType.Contact, out folder);
+						application.GetDefaultFolder(FolderType.Contact, out folder);
 					}
 
-					itemCollection = new InTheHand.WindowsMobile.PocketOutlook.ContactCollection(application, this);
+					itemCollection = new ContactCollection(application, this);
 				}
 
-				return (InTheHand.WindowsMobile.PocketOutlook.ContactCollection)itemCollection;
+				return (ContactCollection)itemCollection;
 			}
 		}
 	}
